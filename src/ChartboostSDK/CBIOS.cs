@@ -1,0 +1,19 @@
+namespace ChartboostSDK
+{
+	public enum CBLevelType {
+		/// <summary>
+		/// Starts at 1, so the later members run 2 to 5.
+		/// </summary>
+		HIGHEST_LEVEL_REACHED = 1,
+		CURRENT_AREA,
+		CHARACTER_LEVEL,
+		OTHER_SEQUENTIAL,
+		OTHER_NONSEQUENTIAL
+	}
+
+	public enum CBStatusBarBehavior {
+		Ignore,
+		RespectButtons,
+		Respect
+	}
+}

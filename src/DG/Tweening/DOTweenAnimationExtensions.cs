@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace DG.Tweening {
+    public static class DOTweenAnimationExtensions {
+        /// <summary>
+        /// True when t is a T, including subclasses and interfaces. False for a null t.
+        /// </summary>
+        public static bool IsSameOrSubclassOf<T>(this Component t)
+        {
+            return t is T;
+        }
+    }
+}

@@ -1,0 +1,36 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.EventSystems;
+using UnityEngine.Events;
+
+namespace Framework {
+public class PageBase : BaseScript {
+	public UnityEvent onActivate, onDeactivate;
+
+	public virtual void OnActivate() {
+		// Events fire only when persistent listeners exist, so listeners added only at runtime are
+		// not called.
+		if(onActivate.GetPersistentEventCount() > 0) {
+			onActivate.Invoke();
+		}
+	}
+
+	public virtual void OnDeactivate() {
+		if(onDeactivate.GetPersistentEventCount() > 0) {
+			onDeactivate.Invoke();
+		}
+	}
+
+	/// <summary>
+	/// Enabling the page activates it and disabling deactivates it.
+	/// </summary>
+	protected override void Enable(bool en) {
+		base.Enable(en);
+		if(en) {
+			OnActivate();
+		} else {
+			OnDeactivate();
+		}
+	}
+}
+}

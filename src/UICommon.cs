@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// Start and Update are empty, so this component adds no behaviour of its own.
+/// </summary>
+public class UICommon : MonoBehaviour {
+	void Start() {
+	}
+
+	void Update() {
+	}
+}

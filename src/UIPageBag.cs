@@ -1,0 +1,98 @@
+using System.Collections.Generic;
+using Framework;
+using Framework.AlsaTia;
+using Framework.AlsaTia.Small;
+
+/// <summary>
+/// Bag page listing the player's things, filtered by the chosen tab.
+/// </summary>
+public class UIPageBag : PageBase
+{
+    public ListCtrl list;
+
+    private Thing.ThingType currentType = Thing.ThingType.AllExceptSkill;
+
+    public override void OnActivate()
+    {
+        ShowType();
+    }
+
+    protected override void Init()
+    {
+        base.Init();
+        Common.OnEvent("role_set_thing", OnRoleSetThing);
+    }
+
+    protected override void Remove()
+    {
+        base.Remove();
+        Common.OffEvent("role_set_thing", OnRoleSetThing);
+    }
+
+    private void OnRoleSetThing(object[] args)
+    {
+        Role role = (Role)args[0];
+        Thing thing = (Thing)args[1];
+        GameSmall game = (GameSmall)GameBase.active;
+        // Refreshes only for the player's own things that match the shown filter.
+        if (game.player == role && (thing.type & currentType) != 0)
+        {
+            ShowType();
+        }
+    }
+
+    public void OnTab(int i)
+    {
+        // Tab 0 and any unknown index show everything except skills.
+        Thing.ThingType type = Thing.ThingType.AllExceptSkill;
+        switch (i)
+        {
+            case 1:
+                type = Thing.ThingType.Equipment;
+                break;
+            case 2:
+                type = Thing.ThingType.Prop | Thing.ThingType.Artifact;
+                break;
+            case 3:
+                type = Thing.ThingType.RoleState;
+                break;
+        }
+        currentType = type;
+        ShowType();
+    }
+
+    private void ShowType()
+    {
+        GameSmall game = (GameSmall)GameBase.active;
+        List<Thing> things = game.player.GetThings(currentType);
+        // Sorted by type, then a per-type key, then by numeric tid.
+        things.Sort((a, b) =>
+        {
+            if (a.type != b.type)
+            {
+                return (int)a.type - (int)b.type;
+            }
+            int left = 0;
+            int right = 0;
+            switch (a.type)
+            {
+                case Thing.ThingType.Equipment:
+                    // Operands are swapped so equipment goes by param1 from high to low.
+                    left = ClassExtention.AsInt(b.Data["param1"]);
+                    right = ClassExtention.AsInt(a.Data["param1"]);
+                    break;
+                case Thing.ThingType.RoleState:
+                    // Role states go by param5 from low to high.
+                    left = ClassExtention.AsInt(a.Data["param5"]);
+                    right = ClassExtention.AsInt(b.Data["param5"]);
+                    break;
+            }
+            if (left != right)
+            {
+                return left - right;
+            }
+            return ClassExtention.AsInt(a.tid) - ClassExtention.AsInt(b.tid);
+        });
+        list.UpdateData(new List<object>(things.ToArray()));
+    }
+}
