@@ -352,7 +352,7 @@ public class Role : BaseObject
         return power;
     }
 
-    public void AddPower(int p)
+    public void AddPower(int p = 0)
     {
         powerChange += p;
         powerDirty = true;
@@ -663,7 +663,7 @@ public class Role : BaseObject
         return thing;
     }
 
-    private Thing AddThing(string tid)
+    public Thing AddThing(string tid)
     {
         Thing t = null;
         // Unique tids always make a new instance stored under its own id. Others are looked up

@@ -51,7 +51,7 @@ public class UIPageBag : PageBase
                 type = Thing.ThingType.Equipment;
                 break;
             case 2:
-                type = Thing.ThingType.Prop | Thing.ThingType.Artifact;
+                type = Thing.ThingType.Item;
                 break;
             case 3:
                 type = Thing.ThingType.RoleState;

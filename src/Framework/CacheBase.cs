@@ -21,13 +21,13 @@ namespace Framework
         }
 
         /// <summary>
-        /// Returns the key, not the value, when the key is present; otherwise default(K).
+        /// Returns the value when the key is present; otherwise default(V).
         /// </summary>
-        public virtual K Get(K k)
+        public virtual V Get(K k)
         {
             if(dict.ContainsKey(k))
-                return k;
-            return default(K);
+                return dict[k];
+            return default(V);
         }
 
         public virtual string Serialize()

@@ -105,7 +105,7 @@ namespace Framework
 		public static string Bytes2StringHex( byte[] bytes ) {
 			string r = string.Empty;
 			foreach ( byte b in bytes ) {
-				r += ( b.ToString( "x" ).ToLower() );
+				r += ( b.ToString( "x2" ).ToLower() );
 			}
 			return r;
 		}

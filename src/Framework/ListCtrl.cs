@@ -45,6 +45,7 @@ public class ListCtrl : BaseCtrl {
 			onItemUpdate.AddListener(OnListUpdate);
 			onItemReset.AddListener(OnListReset);
 		}
+		GetPrefabs();
 		// Existing children of the container are adopted as items.
 		UpdateChildren();
 	}

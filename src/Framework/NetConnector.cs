@@ -15,6 +15,8 @@ namespace Framework
 
         {
 
+            Disconnected,
+
             Closed,
 
             Connecting,

@@ -68,9 +68,8 @@ namespace Framework
 
 
 
-            // Assigns the field directly, so the connector's MsgHeartbeat is only set when
-            // NetPacking is assigned through the property.
-            netPacking = NetPackingFactory.Create(packing);
+            // Assigned through the property, so the connector's MsgHeartbeat is set too.
+            NetPacking = NetPackingFactory.Create(packing);
 
 
 

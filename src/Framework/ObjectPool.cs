@@ -14,9 +14,8 @@ public class ObjectPool<K, V>{
 	// 创建一个对象
 	public virtual V New(K k){
 		V v = default(V);
-		// A key stays in the dictionary after its queue runs empty, so Dequeue throws once every
-		// pooled object of that key is handed out again.
-		if(dict.ContainsKey(k)){
+		// A key stays in the dictionary after its queue runs empty; an empty queue creates anew.
+		if(dict.ContainsKey(k) && dict[k].Count > 0){
 			// 从复用队列中创建
 			Queue<V> queue = dict[k];
 			v = queue.Dequeue();

@@ -35,6 +35,7 @@ namespace Framework
             }
 
             InitAd();
+            InitPay();
             return base.Prepare();
         }
 

@@ -110,7 +110,7 @@ namespace Framework.AlsaTia.Small
                     .SetUpdate(true)
                     .SetId("skip_effect");
                 int recordOld = Record.Get("guide", -1);
-                int recordNew = (int)p;
+                int recordNew = (int)((object[])p)[0];
                 // The saved guide progress only ever increases.
                 if (recordNew > recordOld)
                 {

@@ -1,0 +1,10 @@
+using System;
+
+namespace Framework
+{
+    [Serializable]
+    public class AdsConfig
+    {
+        public AdsPlatform platform;
+    }
+}

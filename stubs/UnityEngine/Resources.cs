@@ -1,0 +1,100 @@
+// Stand-in for UnityEngine.Resources, TextAsset and UnityEngine.SceneManagement (Unity engine): assets are
+// the files under the program's Resources/ folder (*.prefab JSON, *.json/*.txt/*.bytes text); art and
+// sound that is not there is a blank placeholder named after its path; a scene is Scenes/<name>.prefab.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+    public static class Resources
+    {
+        public static string Root = Path.Combine(AppContext.BaseDirectory, "Resources");
+        static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
+
+        internal static void Clear() { cache.Clear(); }
+
+        public static Object Load(string path) { return Load(path, typeof(Object)); }
+        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
+
+        public static Object Load(string path, Type type)
+        {
+            if (string.IsNullOrEmpty(path)) return null;
+            if (typeof(Component).IsAssignableFrom(type))
+            {
+                GameObject go = Load<GameObject>(path);
+                return go ? go.GetComponent(type) : null;
+            }
+            string file = Path.Combine(Root, path);
+            string key = type.Name + ":" + path;
+            if (cache.TryGetValue(key, out Object hit) && hit) return hit;
+            Object o = null;
+            if ((type == typeof(Object) || type == typeof(GameObject)) && File.Exists(file + ".prefab"))
+                o = Prefabs.Load(File.ReadAllText(file + ".prefab"), path);
+            else if (type == typeof(Object) || type == typeof(TextAsset))
+            {
+                foreach (string ext in new[] { ".json", ".txt", ".bytes", "" })
+                    if (File.Exists(file + ext) && !Directory.Exists(file + ext)) { o = new TextAsset(File.ReadAllBytes(file + ext)); break; }
+            }
+            else if (type != typeof(GameObject) && type.GetConstructor(Type.EmptyTypes) != null)
+                o = (Object)Activator.CreateInstance(type);
+            if (o == null) return null;
+            o.name = Path.GetFileName(path);
+            cache[key] = o;
+            return o;
+        }
+
+        public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
+        public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
+        public static ResourceRequest LoadAsync(string path, Type type)
+        {
+            return new ResourceRequest { asset = Load(path, type), frame = Time.frameCount };
+        }
+
+        public static void UnloadAsset(Object o) { }
+        public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { done = true }; }
+    }
+
+    public class ResourceRequest : AsyncOperation
+    {
+        internal int frame;
+        public Object asset { get; internal set; }
+        public override bool isDone { get { return Time.frameCount > frame; } }
+    }
+
+    public class TextAsset : Object
+    {
+        readonly byte[] data;
+        public TextAsset() : this(new byte[0]) { }
+        public TextAsset(string text) : this(System.Text.Encoding.UTF8.GetBytes(text)) { }
+        internal TextAsset(byte[] data) { this.data = data; }
+        public string text { get { return System.Text.Encoding.UTF8.GetString(data).TrimStart('\uFEFF'); } }
+        public byte[] bytes { get { return data; } }
+        public override string ToString() { return text; }
+    }
+}
+
+namespace UnityEngine.SceneManagement
+{
+    public static class SceneManager
+    {
+        internal static string active = "";
+
+        public static void LoadScene(string sceneName) { Engine.pendingScene = sceneName; }
+
+        public static AsyncOperation LoadSceneAsync(string sceneName)
+        {
+            var op = new AsyncOperation();
+            Engine.pendingScene = sceneName;
+            Engine.pendingSceneOp = op;
+            return op;
+        }
+
+        public static Scene GetActiveScene() { return new Scene { name = active }; }
+    }
+
+    public struct Scene
+    {
+        public string name { get; internal set; }
+    }
+}

@@ -1,0 +1,297 @@
+// Stand-in for UnityEngine's runtime services (Unity engine): Time, Debug, Application, PlayerPrefs (kept
+// in a file under persistentDataPath), Input (keys from the typed `key` command), SystemLanguage with
+// Unity's numbers, JsonUtility (public and [SerializeField] fields) and the attributes the scripts carry.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Text.Json;
+
+namespace UnityEngine
+{
+    public static class Time
+    {
+        public static float time { get; private set; }
+        public static float deltaTime { get; private set; }
+        public static float unscaledTime { get; private set; }
+        public static float unscaledDeltaTime { get; private set; }
+        public static float realtimeSinceStartup { get { return unscaledTime; } }
+        public static float fixedDeltaTime { get; set; } = Engine.FrameTime;
+        public static float timeScale { get; set; } = 1f;
+        public static int frameCount { get; private set; }
+
+        internal static void Advance(float dt)
+        {
+            frameCount++;
+            unscaledDeltaTime = dt;
+            unscaledTime += dt;
+            deltaTime = dt * timeScale;
+            time += deltaTime;
+        }
+
+        internal static void Reset() { time = deltaTime = unscaledTime = unscaledDeltaTime = 0; frameCount = 0; timeScale = 1f; }
+    }
+
+    public enum LogType { Error, Assert, Warning, Log, Exception }
+
+    public static class Debug
+    {
+        public static void Log(object message) { Write(LogType.Log, message); }
+        public static void LogWarning(object message) { Write(LogType.Warning, message); }
+        public static void LogError(object message) { Write(LogType.Error, message); }
+        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
+        public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
+        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
+        public static void LogException(Exception e) { Write(LogType.Exception, e); }
+        public static void Assert(bool condition, object message = null) { if (!condition) Write(LogType.Assert, message ?? "Assertion failed"); }
+
+        static void Write(LogType type, object message)
+        {
+            string text = message == null ? "Null" : message.ToString();
+            Engine.Println("[" + type + "] " + text);
+            Application.RaiseLog(text, type == LogType.Exception ? text : "", type);
+        }
+    }
+
+    public enum RuntimePlatform { WindowsEditor = 7, WindowsPlayer = 2, OSXEditor = 0, Android = 11, IPhonePlayer = 8, LinuxPlayer = 13 }
+
+    public static class Application
+    {
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+        public static event LogCallback logMessageReceived;
+        internal static void RaiseLog(string c, string s, LogType t) { logMessageReceived?.Invoke(c, s, t); }
+
+        public static string persistentDataPath
+        {
+            get
+            {
+                string dir = Environment.GetEnvironmentVariable("GAME_DATA");
+                if (string.IsNullOrEmpty(dir)) dir = Path.Combine(Directory.GetCurrentDirectory(), "save");
+                Directory.CreateDirectory(dir);
+                return dir;
+            }
+        }
+        public static string streamingAssetsPath { get { return Path.Combine(Resources.Root, "StreamingAssets"); } }
+        public static string dataPath { get { return AppContext.BaseDirectory; } }
+        public static string temporaryCachePath { get { return Path.GetTempPath(); } }
+        public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
+        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
+        public static bool isPlaying { get { return true; } }
+        public static bool isEditor { get { return false; } }
+        public static bool isMobilePlatform { get { return false; } }
+        public static string bundleIdentifier { get { return "com.example.game"; } }
+        public static string identifier { get { return bundleIdentifier; } }
+        public static string version { get { return "1.0"; } }
+        public static int targetFrameRate { get; set; } = 50;
+        public static bool runInBackground { get; set; }
+        public static void OpenURL(string url) { Engine.Println("open url: " + url); }
+        public static void Quit() { Engine.RequestQuit(); }
+    }
+
+    public static class PlayerPrefs
+    {
+        static Dictionary<string, JsonElement> values;
+        static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); } }
+
+        internal static void Reload() { values = null; }
+
+        static Dictionary<string, JsonElement> Values
+        {
+            get
+            {
+                if (values == null)
+                {
+                    values = new Dictionary<string, JsonElement>();
+                    if (File.Exists(FilePath))
+                        values = JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(FilePath));
+                }
+                return values;
+            }
+        }
+
+        static void Put(string key, object v)
+        {
+            Values[key] = JsonSerializer.SerializeToElement(v);
+            Save();
+        }
+
+        public static void Save() { File.WriteAllText(FilePath, JsonSerializer.Serialize(Values)); }
+        public static bool HasKey(string key) { return Values.ContainsKey(key); }
+        public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
+        public static void DeleteAll() { Values.Clear(); Save(); }
+        public static void SetInt(string key, int v) { Put(key, v); }
+        public static void SetFloat(string key, float v) { Put(key, v); }
+        public static void SetString(string key, string v) { Put(key, v); }
+        public static int GetInt(string key, int d = 0)
+        {
+            return Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number && e.TryGetInt32(out int v) ? v : d;
+        }
+        public static float GetFloat(string key, float d = 0)
+        {
+            return Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number ? e.GetSingle() : d;
+        }
+        public static string GetString(string key, string d = "")
+        {
+            return Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.String ? e.GetString() : d;
+        }
+    }
+
+    public enum KeyCode
+    {
+        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        UpArrow = 273, DownArrow, RightArrow, LeftArrow, Mouse0 = 323, Mouse1
+    }
+
+    public static class Input
+    {
+        static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
+        internal static void Press(KeyCode k) { down.Add(k); }
+        internal static void EndFrame() { down.Clear(); }
+        internal static void Reset() { down.Clear(); }
+
+        public static bool GetKeyDown(KeyCode k) { return down.Contains(k); }
+        public static bool GetKey(KeyCode k) { return down.Contains(k); }
+        public static bool GetKeyUp(KeyCode k) { return false; }
+        public static bool GetMouseButtonDown(int b) { return down.Contains(KeyCode.Mouse0 + b); }
+        public static bool GetMouseButton(int b) { return down.Contains(KeyCode.Mouse0 + b); }
+        public static bool GetMouseButtonUp(int b) { return false; }
+        public static bool GetButtonDown(string name) { return name == "Fire1" && (down.Contains(KeyCode.Mouse0) || down.Contains(KeyCode.Space)); }
+        public static bool GetButton(string name) { return GetButtonDown(name); }
+        public static bool GetButtonUp(string name) { return false; }
+        public static float GetAxis(string name) { return 0f; }
+        public static Vector3 mousePosition { get { return Vector3.zero; } }
+        public static int touchCount { get { return 0; } }
+        public static bool multiTouchEnabled { get; set; }
+    }
+
+    public enum SystemLanguage
+    {
+        Afrikaans = 0, Arabic = 1, Basque = 2, Belarusian = 3, Bulgarian = 4, Catalan = 5, Chinese = 6, Czech = 7,
+        Danish = 8, Dutch = 9, English = 10, Estonian = 11, Faroese = 12, Finnish = 13, French = 14, German = 15,
+        Greek = 16, Hebrew = 17, Icelandic = 19, Indonesian = 20, Italian = 21, Japanese = 22, Korean = 23,
+        Latvian = 24, Lithuanian = 25, Norwegian = 26, Polish = 27, Portuguese = 28, Romanian = 29, Russian = 30,
+        SerboCroatian = 31, Slovak = 32, Slovenian = 33, Spanish = 34, Swedish = 35, Thai = 36, Turkish = 37,
+        Ukrainian = 38, Vietnamese = 39, ChineseSimplified = 40, ChineseTraditional = 41, Unknown = 42, Hungarian = 18
+    }
+
+    public static class JsonUtility
+    {
+        const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+        static IEnumerable<FieldInfo> Serialized(Type t)
+        {
+            return t.GetFields(Fields).Where(f => !f.IsNotSerialized && (f.IsPublic || f.GetCustomAttribute<SerializeField>() != null));
+        }
+
+        static bool Plain(Type t) { return t.IsSerializable && !t.IsGenericType && !typeof(IDictionary).IsAssignableFrom(t); }
+
+        public static string ToJson(object obj) { return ToJson(obj, false); }
+        public static string ToJson(object obj, bool prettyPrint)
+        {
+            if (obj == null) return "";
+            var sb = new StringBuilder();
+            if (Plain(obj.GetType()) || obj is Object) WriteObject(sb, obj); else sb.Append("{}");
+            return sb.ToString();
+        }
+
+        static void WriteObject(StringBuilder sb, object obj)
+        {
+            sb.Append('{');
+            bool first = true;
+            foreach (FieldInfo f in Serialized(obj.GetType()))
+            {
+                Type ft = f.FieldType;
+                if (!(ft.IsPrimitive || ft.IsEnum || ft == typeof(string) || ft.IsArray || (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) || Plain(ft))) continue;
+                if (!first) sb.Append(',');
+                first = false;
+                sb.Append(JsonSerializer.Serialize(f.Name)).Append(':');
+                WriteValue(sb, f.GetValue(obj));
+            }
+            sb.Append('}');
+        }
+
+        static void WriteValue(StringBuilder sb, object v)
+        {
+            switch (v)
+            {
+                case null: sb.Append("null"); break;
+                case string s: sb.Append(JsonSerializer.Serialize(s)); break;
+                case bool b: sb.Append(b ? "true" : "false"); break;
+                case Enum e: sb.Append(System.Convert.ToInt64(e)); break;
+                case float f: sb.Append(f.ToString("R", CultureInfo.InvariantCulture)); break;
+                case double d: sb.Append(d.ToString("R", CultureInfo.InvariantCulture)); break;
+                case IConvertible c when v.GetType().IsPrimitive: sb.Append(c.ToString(CultureInfo.InvariantCulture)); break;
+                case IEnumerable list:
+                    sb.Append('[');
+                    bool first = true;
+                    foreach (object x in list) { if (!first) sb.Append(','); first = false; WriteValue(sb, x); }
+                    sb.Append(']');
+                    break;
+                default: WriteObject(sb, v); break;
+            }
+        }
+
+        public static T FromJson<T>(string json) { return (T)FromJson(json, typeof(T)); }
+        public static object FromJson(string json, Type type)
+        {
+            object obj = Activator.CreateInstance(type);
+            FromJsonOverwrite(json, obj);
+            return obj;
+        }
+
+        public static void FromJsonOverwrite(string json, object obj)
+        {
+            using (JsonDocument doc = JsonDocument.Parse(json))
+                Fill(doc.RootElement, obj);
+        }
+
+        static void Fill(JsonElement e, object obj)
+        {
+            foreach (FieldInfo f in Serialized(obj.GetType()))
+                if (e.TryGetProperty(f.Name, out JsonElement v)) f.SetValue(obj, Read(v, f.FieldType));
+        }
+
+        static object Read(JsonElement v, Type t)
+        {
+            if (v.ValueKind == JsonValueKind.Null) return null;
+            if (t == typeof(string)) return v.ValueKind == JsonValueKind.String ? v.GetString() : v.GetRawText();
+            if (t.IsEnum) return Enum.ToObject(t, v.GetInt64());
+            if (t == typeof(bool)) return v.GetBoolean();
+            if (t.IsPrimitive) return System.Convert.ChangeType(v.GetDouble(), t, CultureInfo.InvariantCulture);
+            if (t.IsArray)
+            {
+                var items = v.EnumerateArray().Select(x => Read(x, t.GetElementType())).ToArray();
+                Array a = Array.CreateInstance(t.GetElementType(), items.Length);
+                for (int i = 0; i < items.Length; i++) a.SetValue(items[i], i);
+                return a;
+            }
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                var list = (IList)Activator.CreateInstance(t);
+                foreach (JsonElement x in v.EnumerateArray()) list.Add(Read(x, t.GetGenericArguments()[0]));
+                return list;
+            }
+            object o = Activator.CreateInstance(t);
+            Fill(v, o);
+            return o;
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
+    [AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
+    [AttributeUsage(AttributeTargets.Field)] public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
+    [AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
+    [AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
+    [AttributeUsage(AttributeTargets.Method)] public class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
+    [AttributeUsage(AttributeTargets.Class)] public class ExecuteInEditMode : Attribute { }
+    [AttributeUsage(AttributeTargets.Class)] public class DisallowMultipleComponent : Attribute { }
+    [AttributeUsage(AttributeTargets.Class)] public class AddComponentMenu : Attribute { public AddComponentMenu(string menuName, int order = 0) { } }
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public class RequireComponent : Attribute { public RequireComponent(Type type) { } public RequireComponent(Type a, Type b) { } }
+}
