@@ -842,7 +842,7 @@ public class GameEventSystem : GameSystem
 
     /// <summary>
     /// A positive n adds to the role. Otherwise the removal is capped at count, except for Special
-    /// items, and is always taken from the player, whichever role was passed.
+    /// items, and is taken from the role that was passed.
     /// </summary>
     void AddThing(Role role, string tid, int n, int count = -1)
     {
@@ -862,7 +862,7 @@ public class GameEventSystem : GameSystem
             {
                 tn = count;
             }
-            player.RemoveThing(tid, tn);
+            role.RemoveThing(tid, tn);
         }
     }
 

@@ -530,7 +530,7 @@ public class Role : BaseObject
 
     public int Money
     {
-        get { return 100100100; }
+        get { return GetThingCount(Thing.moneyId); }
         set
         {
             // AddThing creates the entry or adds one to it. The count is then overwritten, so it
@@ -592,9 +592,10 @@ public class Role : BaseObject
 
     public Thing GetThingByTid(string tid)
     {
-        if (things.ContainsKey(tid))
+        List<Thing> all = GetThings(tid);
+        if (all.Count > 0)
         {
-            return things[tid];
+            return all[0];
         }
 
         return null;
@@ -721,8 +722,8 @@ public class Role : BaseObject
 
     public void RemoveThing(string tid, int count)
     {
-        // The presence check looks the tid up as an id, while the removal loop matches on tid.
-        Thing thing = GetThing(tid);
+        // Both the presence check and the removal loop match on tid.
+        Thing thing = GetThingByTid(tid);
         if (thing == null)
         {
             return;

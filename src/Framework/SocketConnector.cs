@@ -117,7 +117,7 @@ public class SocketConnector: NetConnector
         {
             // 10035 means would block and 10036 means in progress: a non-blocking connect is still
             // pending, so Update finishes it and timeMark starts the timeout.
-            if (e.NativeErrorCode.Equals(10035) || e.NativeErrorCode.Equals(10036))
+            if (((int)e.SocketErrorCode).Equals(10035) || ((int)e.SocketErrorCode).Equals(10036))
             {
                 timeMark = DateTime.Now;
             }
@@ -149,7 +149,7 @@ public class SocketConnector: NetConnector
         }
         catch (SocketException e)
         {
-            if (e.NativeErrorCode.Equals(10035))
+            if (((int)e.SocketErrorCode).Equals(10035))
             {
                 // A would-block send or a partial send closes the connection, because any unsent
                 // bytes cannot be retried.
@@ -190,7 +190,7 @@ public class SocketConnector: NetConnector
                 catch (SocketException e)
                 {
                     // Would block means no data yet: readLen stays -1 and this frame is skipped.
-                    if (e.NativeErrorCode.Equals(10035))
+                    if (((int)e.SocketErrorCode).Equals(10035))
                     {
                     }
                     else

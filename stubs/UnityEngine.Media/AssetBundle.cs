@@ -1,8 +1,6 @@
 // Stand-in for UnityEngine.AssetBundle (Unity engine): a placeholder bundle file is a text file naming its
-// assets, one a line; each asset is a blank placeholder named after its name.
-using System;
+// assets, one a line; each asset is a blank placeholder GameObject named after its name.
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text;
 
@@ -18,64 +16,27 @@ namespace UnityEngine
             this.names = names;
         }
 
-        public static AssetBundle LoadFromFile(string path)
-        {
-            return File.Exists(path) ? LoadFromMemory(File.ReadAllBytes(path)) : null;
-        }
-
         public static AssetBundle LoadFromMemory(byte[] binary)
         {
-            string[] names = Encoding.UTF8.GetString(binary).Split('\n').Select(s => s.Trim()).Where(s => s.Length > 0).ToArray();
-            return new AssetBundle(names);
-        }
-
-        public Object LoadAsset(string name)
-        {
-            return LoadAsset(name, typeof(GameObject));
-        }
-
-        public T LoadAsset<T>(string name) where T : Object
-        {
-            return LoadAsset(name, typeof(T)) as T;
+            return new AssetBundle(Encoding.UTF8.GetString(binary).Split('\n').Select(s => s.Trim()).Where(s => s.Length > 0).ToArray());
         }
 
         /// <summary>A name the bundle does not hold gives null.</summary>
-        Object LoadAsset(string name, Type type)
+        public Object LoadAsset(string name)
         {
             if (!names.Contains(name))
                 return null;
-            if (type == typeof(Object))
-                type = typeof(GameObject);
-            string key = type.Name + ":" + name;
             Object o;
-            if (!assets.TryGetValue(key, out o))
+            if (!assets.TryGetValue(name, out o))
             {
+                // Made as an asset, outside the scene, like the prefabs Resources loads.
                 bool was = Engine.loadingAsset;
                 Engine.loadingAsset = true;
-                try { o = type == typeof(GameObject) ? new GameObject(name) : (Object)Activator.CreateInstance(type); }
+                try { o = new GameObject(name); }
                 finally { Engine.loadingAsset = was; }
-                o.name = name;
-                assets[key] = o;
+                assets[name] = o;
             }
             return o;
         }
-
-        public AssetBundleRequest LoadAssetAsync(string name)
-        {
-            return new AssetBundleRequest { asset = LoadAsset(name), frame = Time.frameCount };
-        }
-
-        public void Unload(bool unloadAllLoadedObjects)
-        {
-            if (unloadAllLoadedObjects)
-                assets.Clear();
-        }
-    }
-
-    public class AssetBundleRequest : AsyncOperation
-    {
-        internal int frame;
-        public Object asset { get; internal set; }
-        public override bool isDone { get { return Time.frameCount > frame; } }
     }
 }

@@ -13,9 +13,7 @@ namespace UnityEngine
         static readonly List<AudioSource> playing = new List<AudioSource>();
         public AudioClip clip;
         public bool loop;
-        public float volume = 1f;
-        public bool mute;
-        public float time;
+        float time;
         bool paused;
 
         static AudioSource()

@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Texture2D, TextureFormat and Sprite (Unity engine): blank images.
-using System;
 using System.IO;
 using System.IO.Compression;
 using System.Text;
@@ -14,8 +13,7 @@ namespace UnityEngine
 
     public class Texture2D : Object
     {
-        public int width { get; private set; }
-        public int height { get; private set; }
+        readonly int width, height;
 
         public Texture2D() : this(1, 1, TextureFormat.RGB24, false) { }
 

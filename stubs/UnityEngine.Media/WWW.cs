@@ -10,6 +10,7 @@ namespace UnityEngine
     public class WWW : CustomYieldInstruction
     {
         static readonly HttpClient http = new HttpClient();
+        readonly string url;
         volatile bool done;
         byte[] data;
         string err;
@@ -50,7 +51,6 @@ namespace UnityEngine
             done = true;
         }
 
-        public string url { get; private set; }
         public bool isDone { get { return done; } }
         public float progress { get { return done ? 1f : 0f; } }
         public override bool keepWaiting { get { return !done; } }

@@ -104,7 +104,7 @@ namespace UnityEngine
             if (go.asset) return;
             foreach (GameObject g in go.Walk(!active).ToArray())
             {
-                if (!active && !g.activeSelf) continue;
+                if (!active && g != go && !g.activeSelf) continue;
                 foreach (Component c in g.components.ToArray())
                 {
                     if (active) Wake(c);

@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -36,7 +37,13 @@ namespace UnityEngine
                 foreach (string ext in new[] { ".json", ".txt", ".bytes", "" })
                     if (File.Exists(file + ext) && !Directory.Exists(file + ext)) { o = new TextAsset(File.ReadAllBytes(file + ext)); break; }
             }
-            else if (type != typeof(GameObject) && type.GetConstructor(Type.EmptyTypes) != null)
+            if (o == null && type == typeof(Object))
+            {
+                // Art and sound files are blank placeholders of the type their extension names.
+                if (new[] { ".wav", ".ogg", ".mp3" }.Any(e => File.Exists(file + e))) type = typeof(AudioClip);
+                else if (new[] { ".png", ".jpg" }.Any(e => File.Exists(file + e))) type = typeof(Sprite);
+            }
+            if (o == null && type != typeof(GameObject) && type != typeof(Object) && type != typeof(TextAsset) && type.GetConstructor(Type.EmptyTypes) != null)
                 o = (Object)Activator.CreateInstance(type);
             if (o == null) return null;
             o.name = Path.GetFileName(path);
