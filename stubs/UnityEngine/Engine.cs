@@ -223,7 +223,11 @@ namespace UnityEngine
                 destroyQueue.Clear();
                 foreach (Object o in q) DestroyNow(o);
             }
-            if (pendingScene != null) LoadPendingScene();
+            if (pendingScene != null)
+            {
+                try { LoadPendingScene(); }
+                catch (Exception e) { LogException(e); }
+            }
             Input.EndFrame();
         }
 

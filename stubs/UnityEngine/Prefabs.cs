@@ -99,6 +99,12 @@ namespace UnityEngine
                     if (Serialized(f)) f.SetValue(dst, CloneValue(f.GetValue(src), map) ?? Default(f.FieldType, 0));
         }
 
+        /// <summary>Like Unity's serializer, makes a serializable class without needing a parameterless constructor.</summary>
+        static object New(Type t)
+        {
+            return t.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(t) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+        }
+
         /// <summary>Like Unity's serializer, leaves no serialized string, array, list or serializable class null.</summary>
         internal static void FillDefaults(object obj, int depth = 0)
         {
@@ -112,8 +118,7 @@ namespace UnityEngine
             if (t == typeof(string)) return "";
             if (typeof(Object).IsAssignableFrom(t) || t.IsAbstract || depth > 6) return null;
             if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
-            if (t.GetConstructor(Type.EmptyTypes) == null) return null;
-            object o = Activator.CreateInstance(t);
+            object o = New(t);
             if (!(o is IList) && !(o is UnityEventBase)) FillDefaults(o, depth + 1);
             return o;
         }
@@ -137,7 +142,7 @@ namespace UnityEngine
             }
             Type type = v.GetType();
             if (type.IsPrimitive || type.IsEnum) return v;
-            object copy = type.IsValueType ? v : Activator.CreateInstance(type);
+            object copy = type.IsValueType ? v : New(type);
             if (!type.IsValueType) CopyFields(v, copy, map);
             return copy;
         }
@@ -288,7 +293,7 @@ namespace UnityEngine
                 foreach (JsonElement item in v.EnumerateArray()) list.Add(Convert(item, type.GetGenericArguments()[0], root));
                 return list;
             }
-            object obj = Activator.CreateInstance(type);
+            object obj = New(type);
             foreach (JsonProperty p in v.EnumerateObject()) SetMember(obj, p.Name, p.Value, root);
             return obj;
         }

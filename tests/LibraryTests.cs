@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using Framework;
+using UnityEngine;
+using Xunit;
+
+class Counter : MonoBehaviour { }
+
+public class LibraryTests
+{
+    [Fact]
+    public void CryptoAndHashes_RoundTripAndKeepLeadingZeros()
+    {
+        byte[] key = Common.String2Bytes("12345678901234567890123456789012"), iv = Common.String2Bytes("1234567890123456");
+        BaseCrypt aes = CryptFactory.Create("aes-256-cbc", key, iv);
+        byte[] plain = Common.String2Bytes("this is jdoe");
+        Assert.Equal(plain, aes.Decrypt(aes.Encrypt(plain)));
+        Assert.Null(CryptFactory.Create("des"));
+
+        // "a" hashes to digests holding bytes below 0x10 (MD5 0c..., SHA-256 ...0d...).
+        byte[] raw = Encoding.UTF8.GetBytes("a");
+        Assert.Equal(Convert.ToHexString(MD5.HashData(raw)).ToLower(), CryptoUtility.MD5String(raw));
+        Assert.Equal(Convert.ToHexString(SHA256.HashData(raw)).ToLower(), CryptoUtility.SHA256String(raw));
+        Assert.Equal(32, HashFactory.Create("sha256").ComputeHash(raw).Length);
+        Assert.Equal(raw, CryptoUtility.FromBase64(CryptoUtility.ToBase64(raw)));
+    }
+
+    [Fact]
+    public void Json_ParsesWhatItWrites()
+    {
+        var obj = new JsonObject();
+        obj.Add("2", "中国人");
+        obj["age"] = 1;
+        obj["list"] = new JsonArray { 1, "x" };
+        var back = JSON.DeserializeObject<JsonObject>(obj.ToString());
+        Assert.Equal("中国人", back["2"]);
+        Assert.Equal(1, back["age"].AsInt());
+        Assert.Equal("x", ((JsonArray)back["list"])[1]);
+        Assert.Equal("age", back.Keys.ElementAt(1));
+        Assert.Equal(2.5f, ((JsonObject)JSON.DeserializeObject("{\"f\": 2.5}"))["f"].AsFloat());
+    }
+
+    [Fact]
+    public void Serialization_RoundTripsClassesListsAndDictionaries()
+    {
+        var list = new UpdateFileList();
+        list.dict["a.txt"] = new UpdateFileInfo { relaPath = "a.txt", md5 = "0c", size = 12 };
+        var back = new UpdateFileList();
+        back.Deserialize(list.Serialize());
+        Assert.Equal(12, back.dict["a.txt"].size);
+        Assert.Equal("0c", back.dict["a.txt"].md5);
+        back.Deserialize("");
+        Assert.Single(back.dict);
+    }
+
+    [Fact]
+    public void BufferBuilder_FindsAndShiftsFromBothEnds()
+    {
+        BufferBuilder b = new byte[] { 1, 2, 3 };
+        b.Push(new byte[] { 4, 5 });
+        Assert.Equal(2, b.IndexOf(3, 4));
+        Assert.Equal(-1, b.IndexOf(5, 6));
+        Assert.Equal(new byte[] { 1, 2 }, b.Shift(2));
+        Assert.Equal(new byte[] { 5 }, b.Pop());
+        b.Unshift(new byte[] { 9 });
+        Assert.Equal(new byte[] { 9, 3, 4 }, (byte[])b);
+    }
+
+    [Fact]
+    public void Packings_SplitLinesKeepPartialsAndRouteJsonById()
+    {
+        var text = new NetPackingText();
+        var got = new List<string>();
+        text.onMsg += a => got.Add((string)a[0]);
+        Assert.Equal("hi\r\n", Encoding.UTF8.GetString(text.Pack("hi")));
+        Assert.Null(text.Unpack(Encoding.UTF8.GetBytes("par")));
+        Assert.Equal(2, text.Unpack(Encoding.UTF8.GetBytes("t1\r\n\r\nb\r\nc")).Length);
+        Assert.Equal(new[] { "part1", "b" }, got);
+
+        var json = new NetPackingJson();
+        object[] msg = null;
+        json.onMsg += a => msg = a;
+        json.Unpack(json.Pack(new JsonObject { { "_id", "7" }, { "v", 3 } }));
+        Assert.Equal("7", msg[0]);
+        Assert.Equal(3, ((JsonObject)msg[1])["v"].AsInt());
+        Assert.Equal("{\"_id\":\"hb\"}", Encoding.UTF8.GetString(json.MsgHeartBeat));
+    }
+
+    [Fact]
+    public void Events_EmitToEachListenerOnceUntilRemoved()
+    {
+        int n = 0;
+        EventDelegate cb = a => n += (int)a[0];
+        Common.OnEvent("lib_test", cb);
+        Common.OnEvent("lib_test", cb);
+        Common.EmitEvent("lib_test", 2);
+        Assert.True(Common.IsEventOn("lib_test"));
+        Common.OffEvent("lib_test", cb);
+        Common.EmitEvent("lib_test", 2);
+        Assert.Equal(2, n);
+    }
+
+    [Fact]
+    public void Reflection_ReadsAndWritesMembersByName()
+    {
+        var info = new UpdateFileInfo { md5 = "x" };
+        Assert.Equal("x", info.GetMemberValue("md5"));
+        typeof(UpdateFileInfo).SetFieldValue("size", 5L, info);
+        Assert.Equal(5L, typeof(UpdateFileInfo).GetFieldValue("size", info));
+        Assert.Equal(typeof(long), typeof(UpdateFileInfo).GetRuntimeMember("size").GetMemberType());
+    }
+}
+
+[Collection("engine")]
+public class CacheTests
+{
+    [Fact]
+    public void FileCache_SavesEncryptedAndLoadsBack()
+    {
+        var cache = new FileCache { RootPath = FileUtility.persistentPath };
+        cache.Add("k", "v");
+        Assert.Equal("v", cache.Get("k"));
+        Assert.Null(cache.Get("none"));
+        cache.Save();
+        var back = new FileCache { RootPath = FileUtility.persistentPath };
+        var host = new GameObject("host").AddComponent<Counter>();
+        var co = host.StartCoroutine(back.Load());
+        InProcess.Frames(() => back.Get("k") != null);
+        Assert.Equal("v", back.Get("k"));
+    }
+
+    [Fact]
+    public void GameObjectPool_HandsBackPooledObjects()
+    {
+        var pool = new GameObjectPool();
+        pool.AddPrefab("cube", new GameObject("cube"));
+        GameObject a = pool.New("cube");
+        pool.Delete(a);
+        Assert.Same(a, pool.New("cube"));
+        Assert.NotSame(a, pool.New("cube"));
+    }
+}
