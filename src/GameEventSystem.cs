@@ -396,8 +396,8 @@ public class GameEventSystem : GameSystem
             return;
         }
         // Non-choice events are sorted ahead of choice events. Within each group the order is
-        // shuffled by a random comparer, which is not consistent between calls, so the result
-        // depends on the sort.
+        // shuffled by a random key drawn for each event on every sort.
+        var shuffle = eventData.ToDictionary(e => e, e => Random.Range(0.0f, 1.0f));
         eventData.Sort((a, b) =>
         {
             int a0 = IsChoiceEvent(a.id) ? 1 : 0;
@@ -406,7 +406,7 @@ public class GameEventSystem : GameSystem
             {
                 return a0 - b0;
             }
-            return Random.Range(0.0f, 1.0f) < 0.5f ? -1 : 1;
+            return shuffle[a].CompareTo(shuffle[b]);
         });
         for (int i = 0; i < eventData.Count; i++) {
             EventData ed = eventData [i];

@@ -1,4 +1,4 @@
-// Stand-in for UnityStandardAssets.CrossPlatformInput (Unity Standard Assets): virtual axes and buttons.
+// Stand-in for UnityStandardAssets.CrossPlatformInput (Unity Standard Assets): virtual axes (a changed value is printed) and buttons.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -30,6 +30,8 @@ namespace UnityStandardAssets.CrossPlatformInput
 
             public void Update(float value)
             {
+                if (value != this.value)
+                    Engine.Println("VirtualAxis " + name + " = " + value);
                 this.value = value;
             }
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Animator (Unity engine): no animation, the parameters are kept.
+// Stand-in for UnityEngine.Animator (Unity engine): no animation, the parameters are kept and a set one is printed.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -10,6 +10,7 @@ namespace UnityEngine
         public void SetBool(string name, bool value)
         {
             bools[name] = value;
+            Engine.Println("Animator " + this.name + ": " + name + " = " + value);
         }
 
         public bool GetBool(string name)

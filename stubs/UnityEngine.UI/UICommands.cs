@@ -110,18 +110,24 @@ namespace UnityEngine.UI
         }
 
         /// <summary>The last active object named so or ending in the path a/b, preferring one that handles the command.</summary>
+        // NAME[N] picks the Nth (from 0) of several objects of that name, such as list items.
         static GameObject Find(string path, Func<GameObject, bool> handles)
         {
+            int nth = -1, open = path.LastIndexOf('[');
+            if (open > 0 && path.EndsWith("]") && int.TryParse(path.Substring(open + 1, path.Length - open - 2), out nth))
+                path = path.Substring(0, open);
             string[] parts = path.Split('/');
             GameObject last = null, handling = null;
+            var all = new List<GameObject>();
             foreach (GameObject r in Engine.Roots)
                 foreach (GameObject go in Active(r))
                     if (Matches(go.transform, parts))
                     {
                         last = go;
+                        all.Add(go);
                         if (handles(go)) handling = go;
                     }
-            GameObject found = handling ? handling : last;
+            GameObject found = nth >= 0 ? (nth < all.Count ? all[nth] : null) : handling ? handling : last;
             if (!found) Engine.Println("no such object: " + path);
             return found;
         }

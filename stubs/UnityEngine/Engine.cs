@@ -315,7 +315,11 @@ namespace UnityEngine
                     else Println("no such key: " + rest);
                     break;
                 default:
-                    if (!UI.UICommands.Run(verb, rest)) { Println("unknown command: " + verb); return; }
+                    try
+                    {
+                        if (!UI.UICommands.Run(verb, rest)) { Println("unknown command: " + verb); return; }
+                    }
+                    catch (Exception e) { LogException(e); }
                     break;
             }
             Frame();

@@ -174,7 +174,11 @@ namespace UnityEngine
 
         static GameObject BuildNode(JsonElement node, List<KeyValuePair<Component, JsonElement>> pending)
         {
-            var go = new GameObject(node.TryGetProperty("name", out JsonElement n) ? n.GetString() : "GameObject");
+            // A node may be an instance of another prefab (Unity's nested prefabs).
+            GameObject go = node.TryGetProperty("prefab", out JsonElement pf)
+                ? Clone(Resources.Load<GameObject>(pf.GetString()) ?? throw new Exception("no prefab " + pf.GetString()), null, false)
+                : new GameObject("GameObject");
+            if (node.TryGetProperty("name", out JsonElement n)) go.name = n.GetString();
             if (node.TryGetProperty("active", out JsonElement a) && !a.GetBoolean()) go.SetActive(false);
             if (node.TryGetProperty("tag", out JsonElement tag)) go.tag = tag.GetString();
             if (node.TryGetProperty("components", out JsonElement comps))
