@@ -757,7 +757,8 @@ public class Role : BaseObject
     protected void RemoveThing(Thing t)
     {
         // Non-special things leave the inventory at count 0. Special ones stay, and their count
-        // can go below 0.
+        // can go below 0. Power is recomputed, as a removed thing may have added to it.
+        AddPower();
         if (t.type != Thing.ThingType.Special)
         {
             if ((--t.count) <= 0)

@@ -1,5 +1,5 @@
-// Rule tests of the game: event conditions and types, role things and fights, relation feelings. Each
-// test puts the player, relations, event state, stats and the log queue back as they were.
+// Rules of the game: event conditions and types, role things and fights, relation feelings. Each test
+// puts the player, relations, event state, stats and the log queue back.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -97,7 +97,7 @@ public class GameRuleTests : IDisposable
         Do("12");                      // -30 percent of the money
         Assert.Equal(70, P.Money);
 
-        // Event 107 takes a 3001 from role 108 (param6), capped by the player's count, and not from the player.
+        // 107 takes a 3001 from role 108 (param6), not from the player, capped by the player's count.
         P.RemoveThing("3001", 99);
         P.AddThing("3001", 2);
         Role r = RoleSystem.active.GetRole("108");
@@ -139,7 +139,7 @@ public class GameRuleTests : IDisposable
         Assert.Equal("", GameEventSystem.active.ChoiceEvent);
         Assert.True(P.Money == 700 || P.Money >= 1030 && P.Money <= 1080, "money " + P.Money);
 
-        // Type 6: no condition runs every sub-event (21, 22); "p>=150" picks 23 (a thing) or 24 (health).
+        // Type 6: no condition runs all sub-events (21, 22); "p>=150" picks 23 (a thing) or 24 (health).
         int m0 = P.Money;
         p0 = P.Power;
         Do("601");
@@ -263,17 +263,16 @@ public class GameRuleTests : IDisposable
         Do("505");                     // removes flag 2 and its buffer
         Assert.Equal(RoleFeel.SpeicialRelationType.None, Feel("-2", "114").Relation);
         Assert.Empty(P.GetThings("6101"));
-        P.AddPower();                  // RemoveThing leaves the cached Power as it was
         Assert.Equal(p0, P.Power);
 
-        // A deep grudge appoints a fight (3 + 12 * power ratio / 5 rounds, ratio at most 5) and resets the feel.
+        // A deep grudge appoints a fight in 3 + 12 * ratio / 5 rounds (power ratio at most 5), feel reset.
         RelationSystem.active._Stop();
         SetPower(100);
         var grudge = RelationSystem.active.GetRelation("136", true).SetFeel("-2", -50500);
         RelationSystem.active._UpdateRound();
         Assert.NotNull(P.GetAppoint("136", g.round + 15));
         Assert.Equal(0, grudge.feel);
-        // When that appointment can't be made again, the grudge costs 20 health or half the money.
+        // When that appointment can't be made again, it costs 20 health or half the money.
         grudge.Feel = -60200;
         P.Money = 1000;
         int h0 = P.Health;

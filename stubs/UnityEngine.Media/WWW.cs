@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.WWW and WWWForm (Unity engine): file:// and http:// loads done for real in the background.
+// Stand-in for UnityEngine.WWW and WWWForm (Unity engine): file:// and http:// loads done for real in the background;
+// a load is waited for when first checked, so the frame clock and the loads keep step.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,7 +12,7 @@ namespace UnityEngine
     {
         static readonly HttpClient http = new HttpClient();
         readonly string url;
-        volatile bool done;
+        readonly Task task;
         byte[] data;
         string err;
         AssetBundle bundle;
@@ -22,7 +23,7 @@ namespace UnityEngine
         public WWW(string url, WWWForm form)
         {
             this.url = url;
-            Task.Run(() => Fetch(form));
+            task = Task.Run(() => Fetch(form));
         }
 
         async Task Fetch(WWWForm form)
@@ -48,12 +49,11 @@ namespace UnityEngine
             {
                 err = e.Message;
             }
-            done = true;
         }
 
-        public bool isDone { get { return done; } }
-        public float progress { get { return done ? 1f : 0f; } }
-        public override bool keepWaiting { get { return !done; } }
+        public bool isDone { get { task.Wait(); return true; } }
+        public float progress { get { return isDone ? 1f : 0f; } }
+        public override bool keepWaiting { get { return !isDone; } }
         public string error { get { return err; } }
         public byte[] bytes { get { return data; } }
 
