@@ -13,6 +13,26 @@ public static class Play
         return dir;
     }
 
+    /// <summary>Writes the saved PlayerPrefs a run starts from (e.g. a finished guide) and returns the data directory.</summary>
+    public static string Saved(string json)
+    {
+        string dir = NewData();
+        File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), json);
+        return dir;
+    }
+
+    /// <summary>The saved PlayerPrefs of a data directory.</summary>
+    public static System.Text.Json.JsonElement Prefs(string data)
+    {
+        return System.Text.Json.JsonDocument.Parse(File.ReadAllText(Path.Combine(data, "PlayerPrefs.json"))).RootElement;
+    }
+
+    /// <summary>The output between "|" marks typed among the commands.</summary>
+    public static string[] Parts(string output)
+    {
+        return output.Split("unknown command: |");
+    }
+
     /// <summary>Starts the program (the game, or SCENE), types the commands and returns what it printed.</summary>
     public static string Run(string commands, string scene = null, string data = null, int seed = 1)
     {

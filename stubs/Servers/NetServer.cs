@@ -1,9 +1,11 @@
 // Stand-in for the game server on 127.0.0.1:9191 that TestNetSystem talks to: it reads the connectors'
-// framing (one package a line, ended by "\r\n") and answers each package by sending it back.
+// framing (one package a line, ended by "\r\n") and answers each package: a JSON package with a reply
+// (_id "1") that holds it, any other line by sending it back.
 using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading.Tasks;
 
 namespace Servers
@@ -60,9 +62,11 @@ namespace Servers
                     int end;
                     while ((end = LineEnd(pending)) >= 0)
                     {
-                        // A whole package with its "\r\n" goes back as it came; empty lines are skipped.
+                        // Empty lines are skipped.
                         byte[] line = pending.GetRange(0, end + 2).ToArray();
                         pending.RemoveRange(0, end + 2);
+                        if (line[0] == '{')
+                            line = Encoding.UTF8.GetBytes("{\"_id\":\"1\",\"data\":" + Encoding.UTF8.GetString(line, 0, end) + "}\r\n");
                         if (end > 0)
                             await s.WriteAsync(line, 0, line.Length);
                     }

@@ -49,7 +49,9 @@ namespace UnityEngine.UI
                 case "up":
                     go = Find(name, g => EventSystem.Handler<IPointerUpHandler>(g));
                     if (!go) return true;
-                    PointerEventData e = Pointer(go, Vector2.zero);
+                    // Released where the last drag of that object ended.
+                    PointerEventData e = Pointer(go, go == dragged ? dragEnd : Vector2.zero);
+                    dragged = null;
                     GameObject up = EventSystem.Handler<IPointerUpHandler>(go);
                     if (up) EventSystem.Send<IPointerUpHandler>(up, h => h.OnPointerUp(e));
                     return true;
@@ -99,8 +101,13 @@ namespace UnityEngine.UI
         }
 
         // A handler may hand the drag to another object by setting pointerDrag.
+        static GameObject dragged;
+        static Vector2 dragEnd;
+
         static void Drag(GameObject go, Vector2 delta)
         {
+            dragged = go;
+            dragEnd = delta;
             PointerEventData e = Pointer(go, delta);
             e.pointerDrag = EventSystem.Handler<IDragHandler>(go);
             if (e.pointerDrag) EventSystem.Send<IInitializePotentialDragHandler>(e.pointerDrag, h => h.OnInitializePotentialDrag(e));
@@ -178,6 +185,8 @@ namespace UnityEngine.UI
             if (toggle) return (toggle.isOn ? "(x) " : "( ) ") + go.name + Label(go);
             var button = go.GetComponent<Button>();
             if (button) return "[" + go.name + "]" + Label(go) + (button.IsInteractable() ? "" : " [off]");
+            var audio = go.GetComponent<AudioSource>();
+            if (audio && audio.clip) return "sound " + audio.clip.name + (audio.isPlaying ? " playing" : " not playing");
             return null;
         }
 

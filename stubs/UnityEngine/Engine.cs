@@ -273,9 +273,19 @@ namespace UnityEngine
             if (prefab == null) Debug.LogError("Scene '" + name + "' couldn't be loaded.");
             else
             {
+                // The scene's objects wake as root objects, not under the prefab's holder.
+                loadingAsset = true;
                 GameObject holder = (GameObject)Prefabs.Instantiate(prefab, null);
-                foreach (Transform t in holder.transform.children.ToArray()) t.SetParent(null);
-                DestroyNow(holder);
+                loadingAsset = false;
+                Transform[] tops = holder.transform.children.ToArray();
+                foreach (GameObject g in holder.Walk(true)) g.asset = false;
+                foreach (Transform t in tops)
+                {
+                    t.m_Parent = null;
+                    roots.Add(t.gameObject);
+                }
+                foreach (Transform t in tops)
+                    if (t.gameObject.activeInHierarchy) ActiveChanged(t.gameObject, true);
                 SceneManagement.SceneManager.active = name;
             }
             if (op != null) op.done = true;

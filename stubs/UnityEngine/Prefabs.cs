@@ -84,6 +84,7 @@ namespace UnityEngine
 
         static bool SerializableType(Type t)
         {
+            if (t == typeof(object)) return false;
             if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
             if (typeof(UnityEventBase).IsAssignableFrom(t)) return true;
             if (t.IsArray) return SerializableType(t.GetElementType());

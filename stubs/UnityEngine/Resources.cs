@@ -26,9 +26,10 @@ namespace UnityEngine
                 GameObject go = Load<GameObject>(path);
                 return go ? go.GetComponent(type) : null;
             }
-            string file = Path.Combine(Root, path);
-            string key = type.Name + ":" + path;
-            if (cache.TryGetValue(key, out Object hit) && hit) return hit;
+            string file = Find(path);
+            string key = path.ToLowerInvariant();
+            if (cache.TryGetValue(key, out Object hit) && hit && type.IsInstanceOfType(hit)) return hit;
+            if (cache.TryGetValue(type.Name + ":" + key, out hit) && hit) return hit;
             Object o = null;
             if ((type == typeof(Object) || type == typeof(GameObject)) && File.Exists(file + ".prefab"))
                 o = Prefabs.Load(File.ReadAllText(file + ".prefab"), path);
@@ -47,8 +48,24 @@ namespace UnityEngine
                 o = (Object)Activator.CreateInstance(type);
             if (o == null) return null;
             o.name = Path.GetFileName(path);
-            cache[key] = o;
+            cache[o is GameObject || o is TextAsset ? key : type.Name + ":" + key] = o;
             return o;
+        }
+
+        // Like Unity, resource paths are not case-sensitive.
+        static string Find(string path)
+        {
+            string dir = Root;
+            string[] parts = path.Split('/');
+            for (int i = 0; i < parts.Length; i++)
+            {
+                string part = parts[i];
+                string hit = !Directory.Exists(dir) ? null : Directory.EnumerateFileSystemEntries(dir)
+                    .Select(e => i < parts.Length - 1 ? Path.GetFileName(e) : Path.GetFileNameWithoutExtension(e))
+                    .Where(n => string.Equals(n, part, StringComparison.OrdinalIgnoreCase)).OrderBy(n => n == part ? 0 : 1).FirstOrDefault();
+                dir = Path.Combine(dir, hit ?? part);
+            }
+            return dir;
         }
 
         public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }

@@ -196,7 +196,7 @@ namespace UnityEngine
         {
             if (obj == null) return "";
             var sb = new StringBuilder();
-            if (Plain(obj.GetType()) || obj is Object) WriteObject(sb, obj); else sb.Append("{}");
+            WriteObject(sb, obj);
             return sb.ToString();
         }
 
@@ -261,6 +261,13 @@ namespace UnityEngine
         {
             if (v.ValueKind == JsonValueKind.Null) return null;
             if (t == typeof(string)) return v.ValueKind == JsonValueKind.String ? v.GetString() : v.GetRawText();
+            if (v.ValueKind == JsonValueKind.String && (t.IsPrimitive || t.IsEnum))
+            {
+                // A quoted value is read as a number where it is one; anything else is the default.
+                double d;
+                if (t == typeof(bool) || !double.TryParse(v.GetString(), NumberStyles.Float, CultureInfo.InvariantCulture, out d)) return Activator.CreateInstance(t);
+                return t.IsEnum ? Enum.ToObject(t, (long)d) : System.Convert.ChangeType(d, t, CultureInfo.InvariantCulture);
+            }
             if (t.IsEnum) return Enum.ToObject(t, v.GetInt64());
             if (t == typeof(bool)) return v.GetBoolean();
             if (t.IsPrimitive) return System.Convert.ChangeType(v.GetDouble(), t, CultureInfo.InvariantCulture);
