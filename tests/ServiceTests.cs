@@ -1,0 +1,46 @@
+// Jobs 16 and 17, called the way the program's other code calls them, inside the running App.
+using System.Linq;
+using Framework;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.UI;
+using Xunit;
+using Record = Framework.Record;
+
+[Collection("engine")]
+public class ServiceTests
+{
+    static bool Shown(string text)
+    {
+        return Object.FindObjectsOfType<Text>().Any(t => t.text == text);
+    }
+
+    [Fact]
+    public void Language_SwitchesSavesAndUpdatesShownTexts()
+    {
+        InProcess.Frames(() => GameObject.Find("place1") && GameObject.Find("place1").GetComponent<Text>().text == "Village");
+        Text place = GameObject.Find("place1").GetComponent<Text>();
+        Common.ChangeLanguage(SystemLanguage.ChineseSimplified);
+        Engine.Frame();
+        Assert.Equal("村庄", place.text);
+        Assert.Equal(40, Record.Get("lang", -1));
+        Common.ChangeLanguage(SystemLanguage.English);
+        Engine.Frame();
+        Assert.Equal("Village", place.text);
+        Assert.Equal(10, Record.Get("lang", -1));
+    }
+
+    [Fact]
+    public void Purchases_FailUnpaidAndAReportedOneIsGranted()
+    {
+        App.SDK.Buy("money");
+        InProcess.Frames(() => Shown("Purchase failed: PaymentDeclined"));
+        int before = DataSystem.Money;
+        UnityPurchasing.ReportPurchaseForTest("money");
+        Assert.Equal(before + App.Data.moneyBuy, DataSystem.Money);
+        Assert.False(SDKSystem.NoAds);
+        UnityPurchasing.ReportPurchaseForTest("noads");
+        Assert.True(SDKSystem.NoAds);
+        Assert.Equal(1, Record.Get("noads", 0));
+    }
+}
