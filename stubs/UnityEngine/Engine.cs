@@ -252,11 +252,18 @@ namespace UnityEngine
             coroutines.RemoveAll(c => c.done);
         }
 
-        /// <summary>Runs frames for that much time (counted unscaled, so a paused game still waits).</summary>
+        /// <summary>Runs frames for that much time, paced to the clock as a player's frames are (counted
+        /// unscaled, so a paused game still waits).</summary>
         public static void RunFor(float seconds)
         {
             int frames = Mathf.Max(1, Mathf.RoundToInt(seconds / FrameTime));
-            for (int i = 0; i < frames && !quit; i++) Frame();
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            for (int i = 0; i < frames && !quit; i++)
+            {
+                Frame();
+                int ahead = (int)((i + 1) * FrameTime * 1000 - clock.ElapsedMilliseconds);
+                if (ahead > 0) System.Threading.Thread.Sleep(ahead);
+            }
         }
 
         internal static void RequestQuit() { quit = true; }
