@@ -1,5 +1,6 @@
 // The framework's test scenes (shared/JOBS.md 18-30), each started by name with typed commands.
 using System;
+using Framework;
 using Xunit;
 
 public class RunningServers : IDisposable
@@ -10,8 +11,22 @@ public class RunningServers : IDisposable
     public void Dispose() { web.Stop(); net.Stop(); }
 }
 
+[Collection("engine")]
 public class ServerSceneTests : IClassFixture<RunningServers>
 {
+    [Fact]
+    public void NetRequest_OverTcpClientEchoesLinesAndCarriesTheHeartbeat()
+    {
+        var json = new NetRequest("json", "socket");
+        Assert.Equal(json.NetPacking.MsgHeartBeat, json.Connector.MsgHeartbeat);
+        var text = new NetRequest("text", "tcpclient") { Host = "127.0.0.1", Port = 9191 };
+        var got = new System.Collections.Concurrent.ConcurrentQueue<object>();
+        text.onMsg += a => got.Enqueue(a[0]);
+        text.Send("hello 中国");
+        InProcess.Frames(() => got.Count > 0);
+        Assert.Equal("hello 中国", got.ToArray()[0]);
+    }
+
     [Fact]
     public void AssetSystem_LoadsResourcesFilesWebAndBundles()
     {
