@@ -18,8 +18,9 @@ public class ServiceTests
     [Fact]
     public void Language_SwitchesSavesAndUpdatesShownTexts()
     {
-        InProcess.Frames(() => GameObject.Find("place1") && GameObject.Find("place1").GetComponent<Text>().text == "Village");
-        Text place = GameObject.Find("place1").GetComponent<Text>();
+        InProcess.Frames(() => App.UI.IsShowing("UIGame"));
+        Text place = App.UI.GetWindow("UIGame", false).transform.Find("places/place1").GetComponent<Text>();
+        InProcess.Frames(() => place.text == "Village");
         Common.ChangeLanguage(SystemLanguage.ChineseSimplified);
         Engine.Frame();
         Assert.Equal("村庄", place.text);

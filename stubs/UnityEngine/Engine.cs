@@ -25,8 +25,6 @@ namespace UnityEngine
         /// <summary>Raised once a frame after the Update calls (tweens, audio, virtual input).</summary>
         public static event Action Updating;
         public static IEnumerable<GameObject> Roots { get { return roots.ToArray(); } }
-        public static int ExceptionCount { get; private set; }
-        public static bool QuitRequested { get { return quit; } }
         public static TextWriter Output = Console.Out;
 
         public static void Println(string line)
@@ -37,14 +35,6 @@ namespace UnityEngine
         internal static IEnumerable<GameObject> AllObjects()
         {
             return roots.ToArray().SelectMany(r => r.Walk(true));
-        }
-
-        /// <summary>Clears the scene and the player state (for a new start inside one process).</summary>
-        public static void Reset()
-        {
-            roots.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
-            pendingScene = null; pendingSceneOp = null; quit = false; ExceptionCount = 0;
-            Time.Reset(); Input.Reset(); PlayerPrefs.Reload(); Random.Reseed(); Resources.Clear();
         }
 
         #region life cycle
@@ -74,7 +64,6 @@ namespace UnityEngine
 
         public static void LogException(Exception e)
         {
-            ExceptionCount++;
             Debug.LogException(e);
         }
 
@@ -361,7 +350,6 @@ namespace UnityEngine
                 case null: return !endOfFrame && Time.frameCount > waitFrame;
                 case WaitForEndOfFrame _: return endOfFrame;
                 case WaitForSeconds w: return !endOfFrame && Time.time >= w.until;
-                case WaitForSecondsRealtime w: return !endOfFrame && Time.unscaledTime >= w.until;
                 case AsyncOperation op: return !endOfFrame && op.isDone;
                 case Coroutine c: return !endOfFrame && c.done;
                 default: return !endOfFrame && Time.frameCount > waitFrame;
@@ -387,7 +375,6 @@ namespace UnityEngine
                 object cur = top.Current;
                 if (cur is IEnumerator nested) { stack.Push(nested); continue; }
                 if (cur is WaitForSeconds ws) ws.until = Time.time + ws.seconds;
-                if (cur is WaitForSecondsRealtime wr) wr.until = Time.unscaledTime + wr.seconds;
                 wait = cur;
                 waitFrame = Time.frameCount;
                 return;
@@ -397,16 +384,10 @@ namespace UnityEngine
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction
     {
         internal float seconds, until;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
-    }
-    public class WaitForSecondsRealtime : YieldInstruction
-    {
-        internal float seconds, until;
-        public WaitForSecondsRealtime(float time) { seconds = time; }
     }
 
     public abstract class CustomYieldInstruction : IEnumerator
@@ -422,7 +403,5 @@ namespace UnityEngine
         internal bool done;
         public virtual bool isDone { get { return done; } }
         public float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
     }
 }

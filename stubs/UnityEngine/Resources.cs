@@ -13,8 +13,6 @@ namespace UnityEngine
         public static string Root = Path.Combine(AppContext.BaseDirectory, "Resources");
         static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
 
-        internal static void Clear() { cache.Clear(); }
-
         public static Object Load(string path) { return Load(path, typeof(Object)); }
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 
@@ -75,8 +73,6 @@ namespace UnityEngine
             return new ResourceRequest { asset = Load(path, type), frame = Time.frameCount };
         }
 
-        public static void UnloadAsset(Object o) { }
-        public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { done = true }; }
     }
 
     public class ResourceRequest : AsyncOperation

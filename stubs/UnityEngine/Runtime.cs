@@ -19,8 +19,6 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
-        public static float fixedDeltaTime { get; set; } = Engine.FrameTime;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
 
@@ -33,7 +31,6 @@ namespace UnityEngine
             time += deltaTime;
         }
 
-        internal static void Reset() { time = deltaTime = unscaledTime = unscaledDeltaTime = 0; frameCount = 0; timeScale = 1f; }
     }
 
     public enum LogType { Error, Assert, Warning, Log, Exception }
@@ -44,10 +41,8 @@ namespace UnityEngine
         public static void LogWarning(object message) { Write(LogType.Warning, message); }
         public static void LogError(object message) { Write(LogType.Error, message); }
         public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
-        public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
         public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
         public static void LogException(Exception e) { Write(LogType.Exception, e); }
-        public static void Assert(bool condition, object message = null) { if (!condition) Write(LogType.Assert, message ?? "Assertion failed"); }
 
         static void Write(LogType type, object message)
         {
@@ -56,8 +51,6 @@ namespace UnityEngine
             Application.RaiseLog(text, type == LogType.Exception ? text : "", type);
         }
     }
-
-    public enum RuntimePlatform { WindowsEditor = 7, WindowsPlayer = 2, OSXEditor = 0, Android = 11, IPhonePlayer = 8, LinuxPlayer = 13 }
 
     public static class Application
     {
@@ -77,17 +70,9 @@ namespace UnityEngine
         }
         public static string streamingAssetsPath { get { return Path.Combine(Resources.Root, "StreamingAssets"); } }
         public static string dataPath { get { return AppContext.BaseDirectory; } }
-        public static string temporaryCachePath { get { return Path.GetTempPath(); } }
         public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
-        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return false; } }
         public static string bundleIdentifier { get { return "com.example.game"; } }
-        public static string identifier { get { return bundleIdentifier; } }
-        public static string version { get { return "1.0"; } }
-        public static int targetFrameRate { get; set; } = 50;
-        public static bool runInBackground { get; set; }
         public static void OpenURL(string url) { Engine.Println("open url: " + url); }
         public static void Quit() { Engine.RequestQuit(); }
     }
@@ -96,8 +81,6 @@ namespace UnityEngine
     {
         static Dictionary<string, JsonElement> values;
         static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); } }
-
-        internal static void Reload() { values = null; }
 
         static Dictionary<string, JsonElement> Values
         {
@@ -120,19 +103,11 @@ namespace UnityEngine
         }
 
         public static void Save() { File.WriteAllText(FilePath, JsonSerializer.Serialize(Values)); }
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
         public static void SetInt(string key, int v) { Put(key, v); }
-        public static void SetFloat(string key, float v) { Put(key, v); }
         public static void SetString(string key, string v) { Put(key, v); }
         public static int GetInt(string key, int d = 0)
         {
             return Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number && e.TryGetInt32(out int v) ? v : d;
-        }
-        public static float GetFloat(string key, float d = 0)
-        {
-            return Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number ? e.GetSingle() : d;
         }
         public static string GetString(string key, string d = "")
         {
@@ -153,21 +128,12 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
         internal static void Press(KeyCode k) { down.Add(k); }
         internal static void EndFrame() { down.Clear(); }
-        internal static void Reset() { down.Clear(); }
 
         public static bool GetKeyDown(KeyCode k) { return down.Contains(k); }
-        public static bool GetKey(KeyCode k) { return down.Contains(k); }
-        public static bool GetKeyUp(KeyCode k) { return false; }
-        public static bool GetMouseButtonDown(int b) { return down.Contains(KeyCode.Mouse0 + b); }
-        public static bool GetMouseButton(int b) { return down.Contains(KeyCode.Mouse0 + b); }
-        public static bool GetMouseButtonUp(int b) { return false; }
         public static bool GetButtonDown(string name) { return name == "Fire1" && (down.Contains(KeyCode.Mouse0) || down.Contains(KeyCode.Space)); }
         public static bool GetButton(string name) { return GetButtonDown(name); }
         public static bool GetButtonUp(string name) { return false; }
         public static float GetAxis(string name) { return 0f; }
-        public static Vector3 mousePosition { get { return Vector3.zero; } }
-        public static int touchCount { get { return 0; } }
-        public static bool multiTouchEnabled { get; set; }
     }
 
     public enum SystemLanguage

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform m_Parent;
         internal readonly List<Transform> children = new List<Transform>();
@@ -17,7 +17,6 @@ namespace UnityEngine
         public Transform root { get { Transform t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
-        public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
         public void SetParent(Transform p) { SetParent(p, true); }
         public void SetParent(Transform p, bool worldPositionStays)
@@ -31,8 +30,6 @@ namespace UnityEngine
             else if (!gameObject.asset) Engine.roots.Add(gameObject);
             if (was != gameObject.activeInHierarchy) Engine.ActiveChanged(gameObject, !was);
         }
-        public void DetachChildren() { foreach (Transform c in children.ToArray()) c.SetParent(null); }
-        public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.m_Parent) if (t == p) return true; return false; }
 
         public Transform Find(string path)
         {
@@ -55,7 +52,6 @@ namespace UnityEngine
             Siblings.Insert(Mathf.Clamp(index, 0, Siblings.Count), this);
         }
         public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
 
         public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
         public Vector3 position
@@ -64,18 +60,13 @@ namespace UnityEngine
             set { m_LocalPosition = m_Parent != null ? value - m_Parent.position : value; }
         }
         public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
-        public Vector3 lossyScale { get { return m_Parent != null ? Vector3.Scale(m_Parent.lossyScale, m_LocalScale) : m_LocalScale; } }
         public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
         public Quaternion rotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
-        public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value); } }
-        public Vector3 eulerAngles { get { return localEulerAngles; } set { localEulerAngles = value; } }
         public Vector3 up { get { return Vector3.up; } }
         public Vector3 right { get { return Vector3.right; } }
         public Vector3 forward { get { return Vector3.forward; } }
         public void Translate(Vector3 v) { m_LocalPosition += v; }
         public void Translate(float x, float y, float z) { m_LocalPosition += new Vector3(x, y, z); }
-        public Vector3 TransformPoint(Vector3 p) { return position + p; }
-        public Vector3 InverseTransformPoint(Vector3 p) { return p - position; }
     }
 
     public sealed class RectTransform : Transform
@@ -126,13 +117,6 @@ namespace UnityEngine
                 return new Rect(-pivot.x * size.x, -pivot.y * size.y, size.x, size.y);
             }
         }
-        public void SetSizeWithCurrentAnchors(RectTransform.Axis axis, float size)
-        {
-            Vector2 s = sizeDelta;
-            s[(int)axis] = size - ParentSize[(int)axis] * (anchorMax[(int)axis] - anchorMin[(int)axis]);
-            sizeDelta = s;
-        }
-        public enum Axis { Horizontal, Vertical }
     }
 
     public static class RectTransformUtility
