@@ -45,7 +45,6 @@ namespace UnityEngine.Events
         public void RemoveAllListeners() { calls.Clear(); }
 
         protected void AddCall(Delegate d) { calls.Add(d); }
-        protected void RemoveCall(Delegate d) { calls.Remove(d); }
 
         /// <summary>Runs the persistent listeners with the event's arguments and returns the code listeners to call.</summary>
         protected List<Delegate> Call(object[] args)
@@ -106,7 +105,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { AddCall(call); }
-        public void RemoveListener(UnityAction call) { RemoveCall(call); }
         public void Invoke()
         {
             foreach (UnityAction d in Call(new object[0])) d();
@@ -117,7 +115,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { AddCall(call); }
-        public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
         public void Invoke(T0 arg0)
         {
             foreach (UnityAction<T0> d in Call(new object[] { arg0 })) d(arg0);
@@ -128,7 +125,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0, T1> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1> call) { AddCall(call); }
-        public void RemoveListener(UnityAction<T0, T1> call) { RemoveCall(call); }
         public void Invoke(T0 arg0, T1 arg1)
         {
             foreach (UnityAction<T0, T1> d in Call(new object[] { arg0, arg1 })) d(arg0, arg1);

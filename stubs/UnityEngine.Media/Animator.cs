@@ -12,11 +12,5 @@ namespace UnityEngine
             bools[name] = value;
             Engine.Println("Animator " + this.name + ": " + name + " = " + value);
         }
-
-        public bool GetBool(string name)
-        {
-            bool v;
-            return bools.TryGetValue(name, out v) && v;
-        }
     }
 }

@@ -20,8 +20,6 @@ namespace UnityEngine.UI
             get { return new Vector2(GetNormalized(0), GetNormalized(1)); }
             set { SetNormalized(0, value.x); SetNormalized(1, value.y); }
         }
-        public float horizontalNormalizedPosition { get { return GetNormalized(0); } set { SetNormalized(0, value); } }
-        public float verticalNormalizedPosition { get { return GetNormalized(1); } set { SetNormalized(1, value); } }
 
         public virtual void OnBeginDrag(PointerEventData eventData) { }
 
