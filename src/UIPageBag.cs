@@ -43,6 +43,13 @@ public class UIPageBag : PageBase
 
     public void OnTab(int i)
     {
+        currentType = TabType(i);
+        ShowType();
+    }
+
+    /// <summary>The thing types a tab shows (the shop filters the same way).</summary>
+    public static Thing.ThingType TabType(int i)
+    {
         // Tab 0 and any unknown index show everything except skills.
         Thing.ThingType type = Thing.ThingType.AllExceptSkill;
         switch (i)
@@ -57,8 +64,7 @@ public class UIPageBag : PageBase
                 type = Thing.ThingType.RoleState;
                 break;
         }
-        currentType = type;
-        ShowType();
+        return type;
     }
 
     private void ShowType()

@@ -12,20 +12,7 @@ public class UIShop : UIWindow
 
     public void OnTab(int i)
     {
-        // Tab 0 and any unknown index show everything except skills.
-        Thing.ThingType type = Thing.ThingType.AllExceptSkill;
-        switch (i)
-        {
-            case 1:
-                type = Thing.ThingType.Equipment;
-                break;
-            case 2:
-                type = Thing.ThingType.Item;
-                break;
-            case 3:
-                type = Thing.ThingType.RoleState;
-                break;
-        }
+        Thing.ThingType type = UIPageBag.TabType(i);
         List<object> things = new List<object>();
         JsonObject json = App.Config.GetJson("thing");
         foreach (string tid in json.Keys)

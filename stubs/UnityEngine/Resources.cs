@@ -24,10 +24,10 @@ namespace UnityEngine
                 GameObject go = Load<GameObject>(path);
                 return go ? go.GetComponent(type) : null;
             }
-            string file = Find(path);
             string key = path.ToLowerInvariant();
             if (cache.TryGetValue(key, out Object hit) && hit && type.IsInstanceOfType(hit)) return hit;
             if (cache.TryGetValue(type.Name + ":" + key, out hit) && hit) return hit;
+            string file = Find(path);
             Object o = null;
             if ((type == typeof(Object) || type == typeof(GameObject)) && File.Exists(file + ".prefab"))
                 o = Prefabs.Load(File.ReadAllText(file + ".prefab"), path);
