@@ -745,12 +745,14 @@ public class Role : BaseObject
 
     protected void AddThing(Thing t)
     {
-        // A thing whose id is already present is ignored and not linked to this role.
+        // A thing whose id is already present is ignored and not linked to this role. Power is
+        // recomputed, as an added thing may add to it.
         if (!things.ContainsKey(t.id))
         {
             things[t.id] = t;
             t.role = this;
         }
+        AddPower();
     }
 
     /// <summary>减少物品 </summary>
@@ -758,7 +760,6 @@ public class Role : BaseObject
     {
         // Non-special things leave the inventory at count 0. Special ones stay, and their count
         // can go below 0. Power is recomputed, as a removed thing may have added to it.
-        AddPower();
         if (t.type != Thing.ThingType.Special)
         {
             if ((--t.count) <= 0)
@@ -770,6 +771,7 @@ public class Role : BaseObject
         {
             t.count--;
         }
+        AddPower();
     }
 
     protected void RemoveThingByTid(string tid)

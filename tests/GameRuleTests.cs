@@ -4,8 +4,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using Framework;
 using Framework.AlsaTia;
 using Framework.AlsaTia.Small;
+using UnityEngine.UI;
 using Xunit;
 
 [Collection("engine")]
@@ -180,7 +182,17 @@ public class GameRuleTests : IDisposable
         r.RemoveThing("5001", 100);    // special things stay and go below zero
         Assert.Equal(-23, r.Money);
 
-        int p0 = r.Power;
+        var fights = App.UI.GetWindow("UIGame", false).transform.Find("fights");
+        fights.gameObject.SetActive(true);
+        Text shown = fights.Find("power").GetComponent<Text>();
+        int p0 = P.Power;
+        P.AddThing("4001");            // a pet's power shows as soon as it is added
+        Assert.Equal("My power " + (p0 + 10), shown.text);
+        P.RemoveThing("4001", 1);
+        Assert.Equal("My power " + p0, shown.text);
+        fights.gameObject.SetActive(false);
+
+        p0 = r.Power;
         r.AddThing("2001");
         r.Equip("2001");
         Assert.Equal(p0 + 15, r.Power);

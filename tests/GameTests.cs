@@ -56,7 +56,7 @@ public class GameTests
     {
         string c = "wait 1";
         for (int i = 0; i < 20; i++) c += ";click place" + (i % 9 + 1) + ";wait 0.1;click btnNeutral;click btnPositive;click btnNeutral;click btnNeutral;click btnNeutral";
-        string o = Play.Run(c + ";screen", data: Play.Saved(Guided), seed: 3);
+        string o = Play.Run(c + ";screen", data: Play.Saved(Guided), seed: 5);
         foreach (string kind in new[] { "[Things]", "[Status]", "[Appointment]", "[Choice]", "[Relation]", "[Event]" })
             Assert.Contains(kind, o);
     }
@@ -111,9 +111,10 @@ public class GameTests
     public void SavedMoney_MovesIntoThisLifeClamped()
     {
         string d = Play.Saved("{\"guide\":4,\"money\":500}");
-        string[] p = Play.Parts(Play.Run("wait 1;click btnNeutral;click tab/3;wait 0.1;click money/use;wait 0.1;click btnSub;type input x;screen;|;type input 100000;click btnPositive;wait 0.3;screen", data: d));
+        string[] p = Play.Parts(Play.Run("wait 1;click btnNeutral;click tab/3;wait 0.1;click money/use;wait 0.1;click btnSub;type input x;screen;|;type input 100000;click btnPositive;wait 0.3;click tab/1;wait 0.1;screen", data: d));
         Assert.Contains("input: 490", p[0]);
         Assert.Contains("Moved 500 saved money into this life.", p[1]);
+        Assert.Contains("x724", p[1]);                 // the bag's money row: 224 in this life, and 500 moved in
         Assert.Equal(0, Play.Prefs(d).GetProperty("money").GetInt32());
     }
 
@@ -121,18 +122,23 @@ public class GameTests
     public void AdReward_SpendsAUseAndGrantsAnEntry()
     {
         string d = Play.Saved(Guided);
-        string o = Play.Run("wait 1;click btnNeutral;click tab/3;wait 0.1;click adsVideo/use;wait 0.3;screen", data: d);
-        Assert.Contains("[Watch ad]You got", o);
-        Assert.Contains("Left: 2", o);
+        string[] p = Play.Parts(Play.Run("wait 1;click btnNeutral;click tab/3;wait 0.1;click adsVideo/use;wait 0.3;screen;|;" +
+            "click btnNeutral;click adsInter/use;wait 0.1;click ad;wait 0.1;screen;|;click adsInter/use;wait 0.1;click ad/close;wait 0.1", data: d));
+        Assert.Contains("[Watch ad]You got", p[0]);
+        Assert.Contains("Left: 2", p[0]);
         Assert.Equal(2, Play.Prefs(d).GetProperty("ads_times2").GetInt32());
+        Assert.Contains("[Free gift]You got", p[1]);   // the interstitial pays on click, not on close
+        Assert.Equal(2, Play.Prefs(d).GetProperty("ads_times1").GetInt32());
     }
 
     [Fact]
     public void Settings_TurnSoundOffAndSaveIt()
     {
         string d = Play.Saved(Guided);
-        string o = Play.Run("wait 1;click settings;wait 0.1;click btnSound;wait 0.1;screen", data: d);
-        Assert.Contains("Sound off", o);
+        string[] p = Play.Parts(Play.Run("wait 1;click settings;wait 0.1;click btnSound;wait 0.1;screen;|;click btnSound;screen;|;click btnSound;screen", data: d));
+        Assert.Contains("Sound off", p[0]);
+        Assert.Contains("sound bgm", p[1]);            // on: the music plays again
+        Assert.DoesNotContain(" playing", p[2]);       // off: it stops
         Assert.Equal(0, Play.Prefs(d).GetProperty("music_en").GetInt32());
         Assert.Equal(0, Play.Prefs(d).GetProperty("effect_en").GetInt32());
     }

@@ -86,7 +86,7 @@ public class LibraryTests
         json.Unpack(json.Pack(new JsonObject { { "_id", "7" }, { "v", 3 } }));
         Assert.Equal("7", msg[0]);
         Assert.Equal(3, ((JsonObject)msg[1])["v"].AsInt());
-        Assert.Equal("{\"_id\":\"hb\"}", Encoding.UTF8.GetString(json.MsgHeartBeat));
+        Assert.Equal("{\"_id\":\"hb\"}\r\n", Encoding.UTF8.GetString(json.MsgHeartBeat));
     }
 
     [Fact]

@@ -1,5 +1,6 @@
 // The framework's test scenes (shared/JOBS.md 18-30), each started by name with typed commands.
 using System;
+using System.Linq;
 using Framework;
 using Xunit;
 
@@ -14,16 +15,42 @@ public class RunningServers : IDisposable
 [Collection("engine")]
 public class ServerSceneTests : IClassFixture<RunningServers>
 {
+    /// <summary>Runs frames paced to the clock until the condition holds (at most 5 s), as replies come from a socket.</summary>
+    static void Until(Func<bool> done)
+    {
+        for (int i = 0; i < 500 && !done(); i++) { System.Threading.Thread.Sleep(10); UnityEngine.Engine.Frame(); }
+        Assert.True(done());
+    }
+
     [Fact]
     public void NetRequest_OverTcpClientEchoesLinesAndCarriesTheHeartbeat()
     {
-        var json = new NetRequest("json", "socket");
+        var json = new NetRequest("json", "socket") { Host = "127.0.0.1", Port = 9191 };
         Assert.Equal(json.NetPacking.MsgHeartBeat, json.Connector.MsgHeartbeat);
+        var replies = new System.Collections.Concurrent.ConcurrentQueue<string>();
+        EventDelegate onReply = a => replies.Enqueue(a[1].ToString());
+        json.onMsg += onReply;
+        int beat = NetConnector.HEARTBEAT_TIMEOUT;
+        NetConnector.HEARTBEAT_TIMEOUT = 50;
+        try
+        {
+            json.Connect();
+            Until(() => json.Connected);
+            for (int i = 0; i < 3; i++) { System.Threading.Thread.Sleep(60); UnityEngine.Engine.Frame(); }
+            json.Send("{\"_id\":\"after-beat\"}");    // a package after the heartbeat is still answered
+            Until(() => replies.Any(r => r.Contains("after-beat")));
+        }
+        finally
+        {
+            NetConnector.HEARTBEAT_TIMEOUT = beat;
+            json.onMsg -= onReply;
+            json.Close();
+        }
         var text = new NetRequest("text", "tcpclient") { Host = "127.0.0.1", Port = 9191 };
         var got = new System.Collections.Concurrent.ConcurrentQueue<object>();
         text.onMsg += a => got.Enqueue(a[0]);
         text.Send("hello 中国");
-        InProcess.Frames(() => got.Count > 0);
+        Until(() => got.Count > 0);
         Assert.Equal("hello 中国", got.ToArray()[0]);
     }
 

@@ -21,9 +21,13 @@ public class ServiceTests
         InProcess.Frames(() => App.UI.IsShowing("UIGame"));
         Text place = App.UI.GetWindow("UIGame", false).transform.Find("places/place1").GetComponent<Text>();
         InProcess.Frames(() => place.text == "Village");
+        Text log = EventLog.Instance.textCtrl.t;     // set raw: it keeps its text
+        InProcess.Frames(() => log.text.Length > 0);
+        string shown = log.text;
         Common.ChangeLanguage(SystemLanguage.ChineseSimplified);
         Engine.Frame();
         Assert.Equal("村庄", place.text);
+        Assert.Equal(shown, log.text);
         Assert.Equal(40, Record.Get("lang", -1));
         Common.ChangeLanguage(SystemLanguage.English);
         Engine.Frame();

@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 
 namespace Framework {
 public class NetPackingJson : NetPackingText {
-	private static byte[] heartbeat = Encoding.UTF8.GetBytes("{\"_id\":\"hb\"}");
+	private static byte[] heartbeat = Encoding.UTF8.GetBytes("{\"_id\":\"hb\"}\r\n");
 	static NetPackingJson instance;
 	public NetPackingJson() {}
 	public static NetPackingJson Instance {

@@ -71,12 +71,13 @@ namespace Framework {
 
         public void UpdateText()
         {
-            // A null formatId means the last call was SetText or SetTextRaw.
+            // A null formatId means the last call was SetText or SetTextRaw; a raw text has no id
+            // and stays as it is.
             if (formatId != null)
             {
                 this.SetTextFormatId(formatId, args);
             }
-            else
+            else if (textId.Length > 0)
             {
                 this.SetText(textId);
             }

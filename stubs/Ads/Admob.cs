@@ -1,7 +1,9 @@
-// Stand-in for the Admob ad SDK (namespace admob): ads that load, show and close, with no network.
+// Stand-in for the Admob ad SDK (namespace admob): ads that load, show and close, with no network; a shown
+// interstitial waits on screen for the player.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace admob
 {
@@ -37,18 +39,27 @@ namespace admob
         }
 
         /// <summary>
-        /// A banner stays shown; an interstitial closes on the next frame, a rewarded video
-        /// rewards first.
+        /// A banner stays shown; a rewarded video rewards and closes on the next frame. An
+        /// interstitial stays on screen as the object "ad" until the player clicks it (clicked, then
+        /// closed) or its "close" (closed).
         /// </summary>
         public void showAd(string adtype)
         {
             if (adtype == Banner)
                 return;
             ready.Remove(adtype);
+            if (adtype == Interstitial)
+            {
+                var ad = new GameObject("ad");
+                ad.AddComponent<Button>().onClick.AddListener(() => Close(ad, true));
+                var close = new GameObject("close");
+                close.transform.SetParent(ad.transform);
+                close.AddComponent<Button>().onClick.AddListener(() => Close(ad, false));
+                return;
+            }
             NextFrame.Run(() =>
             {
-                if (adtype == RewardedVideo)
-                    Emit(adtype, "onRewarded", "1");
+                Emit(adtype, "onRewarded", "1");
                 Emit(adtype, "onAdClosed", "");
             });
         }
@@ -57,10 +68,12 @@ namespace admob
         {
         }
 
-        /// <summary>For tests: the user clicks the ad of that type (reported on the next frame).</summary>
-        public static void ClickForTest(string adtype)
+        void Close(GameObject ad, bool clicked)
         {
-            NextFrame.Run(() => Instance().Emit(adtype, "onAdClicked", ""));
+            UnityEngine.Object.Destroy(ad);
+            if (clicked)
+                Emit(Interstitial, "onAdClicked", "");
+            Emit(Interstitial, "onAdClosed", "");
         }
 
         void Emit(string adtype, string eventName, string paramString)

@@ -59,12 +59,6 @@ namespace ChartboostSDK
             });
         }
 
-        /// <summary>For tests: the user clicks the ad at that location (reported on the next frame).</summary>
-        public static void ClickForTest(string location, bool rewardedVideo)
-        {
-            NextFrame.Run(() => Emit(rewardedVideo ? didClickRewardedVideo : didClickInterstitial, location));
-        }
-
         static void Emit(Action<string> e, string location)
         {
             if (e != null)
