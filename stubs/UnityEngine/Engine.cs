@@ -349,7 +349,6 @@ namespace UnityEngine
             {
                 case null: return !endOfFrame && Time.frameCount > waitFrame;
                 case WaitForEndOfFrame _: return endOfFrame;
-                case WaitForSeconds w: return !endOfFrame && Time.time >= w.until;
                 case AsyncOperation op: return !endOfFrame && op.isDone;
                 case Coroutine c: return !endOfFrame && c.done;
                 default: return !endOfFrame && Time.frameCount > waitFrame;
@@ -374,7 +373,6 @@ namespace UnityEngine
                 if (!more) { stack.Pop(); continue; }
                 object cur = top.Current;
                 if (cur is IEnumerator nested) { stack.Push(nested); continue; }
-                if (cur is WaitForSeconds ws) ws.until = Time.time + ws.seconds;
                 wait = cur;
                 waitFrame = Time.frameCount;
                 return;
@@ -384,11 +382,6 @@ namespace UnityEngine
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal float seconds, until;
-        public WaitForSeconds(float seconds) { this.seconds = seconds; }
-    }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {

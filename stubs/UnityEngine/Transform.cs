@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Transform and RectTransform (Unity engine): the hierarchy, sibling order and
-// plain 2D layout values (rotation and scale do not enter world positions).
+// plain 2D layout values (scale does not enter world positions).
 using System.Collections;
 using System.Collections.Generic;
 
@@ -11,7 +11,6 @@ namespace UnityEngine
         internal readonly List<Transform> children = new List<Transform>();
         [SerializeField] Vector3 m_LocalPosition;
         [SerializeField] Vector3 m_LocalScale = Vector3.one;
-        [SerializeField] Quaternion m_LocalRotation = Quaternion.identity;
 
         public Transform parent { get { return m_Parent; } set { SetParent(value); } }
         public Transform root { get { Transform t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
@@ -60,12 +59,6 @@ namespace UnityEngine
             set { m_LocalPosition = m_Parent != null ? value - m_Parent.position : value; }
         }
         public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
-        public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
-        public Quaternion rotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
-        public Vector3 up { get { return Vector3.up; } }
-        public Vector3 right { get { return Vector3.right; } }
-        public Vector3 forward { get { return Vector3.forward; } }
-        public void Translate(Vector3 v) { m_LocalPosition += v; }
         public void Translate(float x, float y, float z) { m_LocalPosition += new Vector3(x, y, z); }
     }
 
