@@ -15,8 +15,6 @@ namespace UnityEngine
     {
         readonly int width, height;
 
-        public Texture2D() : this(1, 1, TextureFormat.RGB24, false) { }
-
         public Texture2D(int width, int height, TextureFormat format, bool mipChain)
         {
             this.width = width;

@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.Canvas and UnityEngine.RenderMode (Unity UI): render mode, camera and sorting, kept as set.
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
+    public enum RenderMode { ScreenSpaceCamera = 1, WorldSpace = 2 }
 
     public class Canvas : Behaviour
     {

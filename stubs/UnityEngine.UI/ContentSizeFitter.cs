@@ -5,7 +5,7 @@ namespace UnityEngine.UI
 {
     public class ContentSizeFitter : UIBehaviour
     {
-        public enum FitMode { Unconstrained = 0, MinSize = 1, PreferredSize = 2 }
+        public enum FitMode { PreferredSize = 2 }
 
         [SerializeField] FitMode m_HorizontalFit;
         [SerializeField] FitMode m_VerticalFit;

@@ -12,9 +12,8 @@ namespace UnityEngine.UI
         {
             [SerializeField] string m_Text;
 
-            public OptionData() { }
             public OptionData(string text) { m_Text = text; }
-            public string text { get { return m_Text; } set { m_Text = value; } }
+            public string text { get { return m_Text; } }
         }
 
         [Serializable]
@@ -24,8 +23,8 @@ namespace UnityEngine.UI
         [SerializeField] int m_Value;
         [SerializeField] DropdownEvent m_OnValueChanged = new DropdownEvent();
 
-        public List<OptionData> options { get { return m_Options; } set { m_Options = value; } }
-        public DropdownEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
+        public List<OptionData> options { get { return m_Options; } }
+        public DropdownEvent onValueChanged { get { return m_OnValueChanged; } }
 
         /// <summary>Kept within the options; unchanged while there are none.</summary>
         public int value

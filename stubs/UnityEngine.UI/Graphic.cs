@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI.Graphic (Unity UI): color, raycastTarget, and alpha fades run over frames on its CanvasRenderer.
+// Stand-in for UnityEngine.UI.Graphic (Unity UI): color, and alpha fades run over frames on its CanvasRenderer.
 using System;
 using UnityEngine.EventSystems;
 
@@ -7,11 +7,9 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         [SerializeField] Color m_Color = Color.white;
-        [SerializeField] bool m_RaycastTarget = true;
         Action fade;
 
         public virtual Color color { get { return m_Color; } set { m_Color = value; } }
-        public virtual bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
 
         public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
         {

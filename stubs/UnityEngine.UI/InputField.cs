@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI.InputField (Unity UI): the typed text; onValueChanged when it changes, onEndEdit when typing ends.
+// Stand-in for UnityEngine.UI.InputField (Unity UI): the typed text; onEndEdit when typing ends.
 using System;
 using UnityEngine.Events;
 
@@ -8,26 +8,12 @@ namespace UnityEngine.UI
     {
         [Serializable]
         public class SubmitEvent : UnityEvent<string> { }
-        [Serializable]
-        public class OnChangeEvent : UnityEvent<string> { }
 
         [SerializeField] string m_Text = "";
         [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
-        [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
 
-        public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
-        public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
+        public SubmitEvent onEndEdit { get { return m_OnEndEdit; } }
 
-        public string text
-        {
-            get { return m_Text; }
-            set
-            {
-                value = value ?? "";
-                if (m_Text == value) return;
-                m_Text = value;
-                m_OnValueChanged.Invoke(value);
-            }
-        }
+        public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
     }
 }

@@ -10,10 +10,10 @@ namespace UnityEngine.UI
         [SerializeField] bool m_Horizontal = true;
         [SerializeField] bool m_Vertical = true;
 
-        public RectTransform content { get { return m_Content; } set { m_Content = value; } }
-        public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
-        public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
-        public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
+        public RectTransform content { get { return m_Content; } }
+        public RectTransform viewport { get { return m_Viewport; } }
+        public bool horizontal { get { return m_Horizontal; } }
+        public bool vertical { get { return m_Vertical; } }
 
         public Vector2 normalizedPosition
         {

@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 
 namespace UnityEngine
 {
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum TextAnchor { MiddleLeft = 3 }
 }
 
 namespace UnityEngine.UI
@@ -12,10 +12,9 @@ namespace UnityEngine.UI
     {
         [SerializeField] string m_Text = "";
         [SerializeField] int m_FontSize = 14;
-        [SerializeField] TextAnchor m_Alignment = TextAnchor.UpperLeft;
+        [SerializeField] TextAnchor m_Alignment;
 
         public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
-        public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
         public TextAnchor alignment { get { return m_Alignment; } set { m_Alignment = value; } }
 
         public float preferredWidth

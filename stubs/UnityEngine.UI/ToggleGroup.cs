@@ -9,7 +9,7 @@ namespace UnityEngine.UI
         [SerializeField] bool m_AllowSwitchOff;
         readonly List<Toggle> toggles = new List<Toggle>();
 
-        public bool allowSwitchOff { get { return m_AllowSwitchOff; } set { m_AllowSwitchOff = value; } }
+        public bool allowSwitchOff { get { return m_AllowSwitchOff; } }
 
         internal void Register(Toggle t) { if (!toggles.Contains(t)) toggles.Add(t); }
         internal void Unregister(Toggle t) { toggles.Remove(t); }
