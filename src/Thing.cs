@@ -782,6 +782,14 @@ public static class RoleTools
 	}
 };
 
+/// <summary>
+/// A RoleState's SubType; Power is the relation state that adds a share of a related role's power.
+/// </summary>
+public enum sTyp
+{
+	Power = 1,
+};
+
 public class RoleState : Thing
 {
 	private int round = 0;

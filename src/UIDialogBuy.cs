@@ -132,7 +132,7 @@ public class UIDialogBuy : UIDialog
         }
         else
         {
-            // Each use looks the thing up again by id; ones that can't be used are skipped.
+            // Each use looks up the first thing with this tid again; one that can't be used is skipped.
             for (int i = 0; i < n; i++)
             {
                 Thing thing = player.GetThingByTid(buyThingId);

@@ -79,7 +79,7 @@ public class UIThingItem : ListCtrlItem
                 if (thing.role == small.player)
                 {
                     var state = thing as RoleState;
-                    if (state.SubType == 1)
+                    if (state.SubType == (int)sTyp.Power)
                     {
                         num.SetTextFormatId(2015, state.UpdatePower());
                     }

@@ -200,7 +200,9 @@ namespace Framework
             else
             {
                 if (id == "noads")
+                {
                     SDKSystem.NoAds = true;
+                }
                 UITip.ShowTip(string.Format(Common.String(14), id));
             }
         }
