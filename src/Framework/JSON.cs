@@ -1,5 +1,4 @@
 using System;
-using System.CodeDom.Compiler;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
@@ -11,9 +10,8 @@ namespace Framework
 {
     /// <summary>
     /// Parses JSON text into JsonObject, JsonArray, string, long (integers), double, bool and
-    /// null, and writes objects as JSON text (other classes by their public fields and properties).
+    /// null, and writes objects as JSON text (other classes by their public fields).
     /// </summary>
-    [GeneratedCode("simple-json", "1.0.0")]
     public static class JSON
     {
         public static object DeserializeObject(string json)
@@ -184,8 +182,8 @@ namespace Framework
                 builder.Append(((float)value).ToString("R", CultureInfo.InvariantCulture));
             else if (value is double)
                 builder.Append(((double)value).ToString("R", CultureInfo.InvariantCulture));
-            else if (value is Enum || value.GetType().IsPrimitive || value is decimal)
-                builder.Append(Convert.ToString(value is Enum ? Convert.ToInt64(value) : value, CultureInfo.InvariantCulture));
+            else if (value.GetType().IsPrimitive)
+                builder.Append(Convert.ToString(value, CultureInfo.InvariantCulture));
             else if (value is IEnumerable<KeyValuePair<string, object>>)
                 SerializeObject((IEnumerable<KeyValuePair<string, object>>)value, builder);
             else if (value is IDictionary)
@@ -210,16 +208,11 @@ namespace Framework
             }
             else
             {
-                // Any other class: its public instance fields and readable properties.
+                // Any other class (a package): its public instance fields.
                 List<KeyValuePair<string, object>> members = new List<KeyValuePair<string, object>>();
                 Type t = value.GetType();
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.Instance))
                     members.Add(new KeyValuePair<string, object>(f.Name, f.GetValue(value)));
-                foreach (PropertyInfo p in t.GetProperties(BindingFlags.Public | BindingFlags.Instance))
-                {
-                    if (p.CanRead && p.GetIndexParameters().Length == 0)
-                        members.Add(new KeyValuePair<string, object>(p.Name, p.GetValue(value, null)));
-                }
                 SerializeObject(members, builder);
             }
         }
