@@ -19,10 +19,13 @@ public class InProcess
         Frames(() => App.Started);
     }
 
-    /// <summary>Runs frames until the condition holds (at most 10 s of game time).</summary>
-    public static void Frames(Func<bool> until)
+    /// <summary>
+    /// Runs frames until the condition holds (at most 500 frames, 10 s of game time). A pause makes each
+    /// frame wait that many milliseconds first, for replies that come in real time, as from a socket.
+    /// </summary>
+    public static void Frames(Func<bool> until, int pauseMs = 0)
     {
-        for (int i = 0; i < 500 && !until(); i++) Engine.Frame();
+        for (int i = 0; i < 500 && !until(); i++) { System.Threading.Thread.Sleep(pauseMs); Engine.Frame(); }
         Assert.True(until());
     }
 }

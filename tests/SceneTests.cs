@@ -15,13 +15,6 @@ public class RunningServers : IDisposable
 [Collection("engine")]
 public class ServerSceneTests : IClassFixture<RunningServers>
 {
-    /// <summary>Runs frames paced to the clock until the condition holds (at most 5 s), as replies come from a socket.</summary>
-    static void Until(Func<bool> done)
-    {
-        for (int i = 0; i < 500 && !done(); i++) { System.Threading.Thread.Sleep(10); UnityEngine.Engine.Frame(); }
-        Assert.True(done());
-    }
-
     [Fact]
     public void NetRequest_OverTcpClientEchoesLinesAndCarriesTheHeartbeat()
     {
@@ -35,10 +28,10 @@ public class ServerSceneTests : IClassFixture<RunningServers>
         try
         {
             json.Connect();
-            Until(() => json.Connected);
+            InProcess.Frames(() => json.Connected, 10);
             for (int i = 0; i < 3; i++) { System.Threading.Thread.Sleep(60); UnityEngine.Engine.Frame(); }
             json.Send("{\"_id\":\"after-beat\"}");    // a package after the heartbeat is still answered
-            Until(() => replies.Any(r => r.Contains("after-beat")));
+            InProcess.Frames(() => replies.Any(r => r.Contains("after-beat")), 10);
         }
         finally
         {
@@ -50,7 +43,7 @@ public class ServerSceneTests : IClassFixture<RunningServers>
         var got = new System.Collections.Concurrent.ConcurrentQueue<object>();
         text.onMsg += a => got.Enqueue(a[0]);
         text.Send("hello 中国");
-        Until(() => got.Count > 0);
+        InProcess.Frames(() => got.Count > 0, 10);
         Assert.Equal("hello 中国", got.ToArray()[0]);
     }
 
