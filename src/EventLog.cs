@@ -1,6 +1,7 @@
 using Framework;
 using Framework.AlsaTia;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -164,8 +165,8 @@ public class EventLog : SingletonScript<EventLog> {
 
 	private void UpdatePrint(object[] args) {
 		GameBase game = GameBase.active;
-		// When the game is over, the queue is emptied at once: messages without a callback at
-		// index 6 are printed as one page and the rest are dropped.
+		// When the game is over, the queue is emptied at once: messages without a callback are
+		// printed as one page and the rest are dropped.
 		if (!game || !game.Over) {
 			while (!printWaitNext && printQueue.Count > 0) {
 				PrintNext();
@@ -176,8 +177,9 @@ public class EventLog : SingletonScript<EventLog> {
 				args = printQueue.Dequeue();
 				LogType logType = (LogType)args[0];
 				if (logType != LogType.BeginPage && logType != LogType.EndPage) {
-					VoidDelegate cb0 = args.Length > 6 ? (VoidDelegate)args[6] : null;
-					if (cb0 == null) {
+					VoidDelegate cb0 = args.Length > 4 ? (VoidDelegate)args[4] : null;
+					VoidDelegate cb1 = args.Length > 6 ? (VoidDelegate)args[6] : null;
+					if (cb0 == null && cb1 == null) {
 						removeList.Add(args);
 					}
 				}
@@ -249,10 +251,15 @@ public class EventLog : SingletonScript<EventLog> {
 		string[] rs = s.Split('\n');
 		string lastRow = rs[0];
 		int count = 1;
-		// Only runs next to each other count as repeats; empty rows are dropped, so the output
-		// always ends with a newline.
+		// Only runs next to each other count as repeats, and a row folded before counts as its
+		// repeats; empty rows are dropped, so the output always ends with a newline.
 		for (int i = 1; i < rs.Length; i++) {
 			string row = rs[i];
+			Match folded = Regex.Match(lastRow, "^<b><i><color=magenta>(\\d+)\\*</color></i></b>(.*)$");
+			if (count == 1 && folded.Success && folded.Groups[2].Value == row) {
+				count = int.Parse(folded.Groups[1].Value);
+				lastRow = row;
+			}
 			if (row == lastRow) {
 				count++;
 			} else {
@@ -335,6 +342,9 @@ public class EventLog : SingletonScript<EventLog> {
 		printQueue.Clear();
 		printWaitNext = false;
 		printingPage.Clear();
+		pageText = string.Empty;
+		pageTitle = string.Empty;
+		pageHasNoLog = false;
 	}
 
 	protected override void Init() {

@@ -771,8 +771,7 @@ public class GameEventSystem : GameSystem
                     var ed = new EventData(id, 0, condId);
                     var op = 0;
                     // A real comparison picks param2 on true and param3 on false. A bare value
-                    // picks param2 to param5 by value % 4, and a negative value gives a negative
-                    // index.
+                    // picks param2 to param5 by value % 4, a negative value counted from the top.
                     if (ed.conds.Length > 1 || ed.conds[0].opr != Condition.Operator.None)
                     {
                         op = ed.CheckCondition() ? 0 : 1;
@@ -780,7 +779,7 @@ public class GameEventSystem : GameSystem
                     else
                     {
                         var c = ed.conds[0];
-                        op = c.ValueA % 4;
+                        op = (c.ValueA % 4 + 4) % 4;
                     }
                     var eid = json["param" + (2 + op)].AsString();
                     if (eid.Length > 0 && eid != "0")

@@ -52,7 +52,7 @@ public class Item : Thing
                 }
                 foreach (var tid in tps) {
                     var ta = tid.Split(new char[]{'='});
-                    AddThing(ta);
+                    AddThing(role, ta);
                 }
                 break;
             }
@@ -68,7 +68,7 @@ public class Item : Thing
     /// <summary>
     /// The count defaults to 1. With a max given, it is random within the inclusive range.
     /// </summary>
-    void AddThing(string[] item) {
+    void AddThing(Role role, string[] item) {
         var count = item.Length > 1 ? item [1].AsInt () : 1;
         if (item.Length > 2) {
             var count1 = item [2].AsInt ();

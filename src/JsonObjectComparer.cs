@@ -6,9 +6,9 @@ public class JsonObjectComparer : IEqualityComparer<JsonObject>
 {  
     public bool Equals(JsonObject x, JsonObject y)
     {
-		// Two nulls are equal.
-		if (x == null)
-			return y == null;
+		// Two nulls are equal, and a null equals no object.
+		if (x == null || y == null)
+			return x == y;
 
 		// Only the id fields, read as ints, are compared; other fields are ignored.
 		return x["id"].AsInt() == y["id"].AsInt();

@@ -169,12 +169,12 @@ public class UIDialogBuy : UIDialog
                 wonTop = true;
                 total += topPrize;
             }
-            else if (!wonSecond && roll < 11)
+            else if (!wonSecond && roll >= 1 && roll < 11)
             {
                 wonSecond = true;
                 total += secondPrize;
             }
-            else if (!wonThird && roll < 111)
+            else if (!wonThird && roll >= 11 && roll < 111)
             {
                 wonThird = true;
                 total += thirdPrize;

@@ -211,6 +211,9 @@ public class GameRuleTests : IDisposable
         r.AddThing("3003", 1);
         r.GetThing("3003").Use(r);     // takes one 6001
         Assert.Equal(0, r.GetThingCount("6001") + r.GetThingCount("3003"));
+        r.AddThing("6001", 1);
+        ThingFactory.Create("3003").Use(r);   // a thing of no role's takes from the role it is used for
+        Assert.Equal(0, r.GetThingCount("6001"));
         r.RemoveThing("3001", 5);
         Assert.Null(r.GetThing("3001"));
     }

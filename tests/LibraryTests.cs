@@ -41,6 +41,7 @@ public class LibraryTests
         Assert.Equal("x", ((JsonArray)back["list"])[1]);
         Assert.Equal("age", back.Keys.ElementAt(1));
         Assert.Equal(2.5f, ((JsonObject)JSON.DeserializeObject("{\"f\": 2.5}"))["f"].AsFloat());
+        Assert.False(new JsonObjectComparer().Equals((JsonObject)JSON.DeserializeObject("{\"id\": 0}"), null));
     }
 
     [Fact]
