@@ -9,6 +9,8 @@ using Xunit;
 
 class Counter : MonoBehaviour { }
 
+public class SerializedSample { public int[] ids; public DateTime time; public DayOfWeek day; public decimal price; public string note; }
+
 public class LibraryTests
 {
     [Fact]
@@ -54,6 +56,15 @@ public class LibraryTests
         Assert.Equal("0c", back.dict["a.txt"].md5);
         back.Deserialize("");
         Assert.Single(back.dict);
+
+        // Plain arrays, dates, enums and decimals keep their values; an unset member stays null.
+        var sample = new SerializedSample { ids = new[] { 1, 2 }, time = new DateTime(2020, 1, 2, 3, 4, 5, DateTimeKind.Utc), day = DayOfWeek.Friday, price = 1.25m };
+        var copy = Serialization.FromJson<SerializedSample>(Serialization.ToJson(sample));
+        Assert.Equal(sample.ids, copy.ids);
+        Assert.Equal(sample.time, copy.time);
+        Assert.Equal(DayOfWeek.Friday, copy.day);
+        Assert.Equal(1.25m, copy.price);
+        Assert.Null(copy.note);
     }
 
     [Fact]
@@ -101,6 +112,15 @@ public class LibraryTests
         Common.OffEvent("lib_test", cb);
         Common.EmitEvent("lib_test", 2);
         Assert.Equal(2, n);
+
+        // A script's listener that removes itself while the event is emitted does not make the next one miss it.
+        var script = new BaseScript();
+        EventDelegate once = null;
+        once = a => script.OffEvent("lib_test", once);
+        script.OnEvent("lib_test", once);
+        script.OnEvent("lib_test", cb);
+        script.EmitEvent("lib_test", 3);
+        Assert.Equal(5, n);
     }
 
     [Fact]
@@ -141,5 +161,12 @@ public class CacheTests
         pool.Delete(a);
         Assert.Same(a, pool.New("cube"));
         Assert.NotSame(a, pool.New("cube"));
+    }
+
+    [Fact]
+    public void RandomIndex_WeightedPicksAreUniqueAndFollowTheirWeights()
+    {
+        for (int i = 0; i < 20; i++)
+            Assert.Equal(new[] { 0, 2 }, Common.RandomIndex(3, 2, new[] { 1, 0, 1 }).OrderBy(x => x).ToArray());
     }
 }

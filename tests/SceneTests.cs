@@ -23,12 +23,15 @@ public class ServerSceneTests : IClassFixture<RunningServers>
         var replies = new System.Collections.Concurrent.ConcurrentQueue<string>();
         EventDelegate onReply = a => replies.Enqueue(a[1].ToString());
         json.onMsg += onReply;
+        var closes = new System.Collections.Concurrent.ConcurrentQueue<string>();
+        json.onClose += e => closes.Enqueue(e);
         int beat = NetConnector.HEARTBEAT_TIMEOUT;
         NetConnector.HEARTBEAT_TIMEOUT = 50;
         try
         {
             json.Connect();
             InProcess.Frames(() => json.Connected, 10);
+            Assert.Empty(closes);                    // the connect under way is not closed
             for (int i = 0; i < 3; i++) { System.Threading.Thread.Sleep(60); UnityEngine.Engine.Frame(); }
             json.Send("{\"_id\":\"after-beat\"}");    // a package after the heartbeat is still answered
             InProcess.Frames(() => replies.Any(r => r.Contains("after-beat")), 10);
@@ -39,12 +42,29 @@ public class ServerSceneTests : IClassFixture<RunningServers>
             json.onMsg -= onReply;
             json.Close();
         }
+        json.Connect();                              // a closed connector connects again
+        InProcess.Frames(() => json.Connected, 10);
+        json.Close();
         var text = new NetRequest("text", "tcpclient") { Host = "127.0.0.1", Port = 9191 };
         var got = new System.Collections.Concurrent.ConcurrentQueue<object>();
         text.onMsg += a => got.Enqueue(a[0]);
         text.Send("hello 中国");
         InProcess.Frames(() => got.Count > 0, 10);
         Assert.Equal("hello 中国", got.ToArray()[0]);
+
+        // A peer that resets the connection closes the TCP client connector.
+        var peer = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        peer.Start();
+        var tcp = new TcpClientConnector();
+        string closed = null;
+        tcp.onClose += e => closed = e;
+        tcp.Connect("127.0.0.1", ((System.Net.IPEndPoint)peer.LocalEndpoint).Port);
+        var accepted = peer.AcceptTcpClient();
+        InProcess.Frames(() => tcp.Connected, 10);
+        accepted.Client.Close(0);                    // closed at once: a reset
+        peer.Stop();
+        InProcess.Frames(() => closed != null, 10);
+        Assert.False(tcp.Connected);
     }
 
     [Fact]

@@ -1,4 +1,5 @@
-// Jobs 16 and 17, called the way the program's other code calls them, inside the running App.
+// Jobs 16 and 17 and the interstitial ad's level gate, called the way the program's other code calls them,
+// inside the running App.
 using System.Linq;
 using Framework;
 using UnityEngine;
@@ -47,5 +48,20 @@ public class ServiceTests
         UnityPurchasing.ReportPurchaseForTest("noads");
         Assert.True(SDKSystem.NoAds);
         Assert.Equal(1, Record.Get("noads", 0));
+    }
+
+    [Fact]
+    public void InterAd_WaitsForTheMinimumLevel()
+    {
+        DataSystem data = App.Data;
+        data.modes = new[] { new BaseDataSystem.ModeConfig { name = "ad_test" } };
+        data.maxAdsScore = 0;
+        data.ShowInterAd();                           // level 0, under the minimum: no ad and no wait
+        Assert.False(data.IsInvoking("CanShowInterAd"));
+        BaseDataSystem.SetScore(data.interAdMinLevel, "ad_test");
+        data.ShowInterAd();
+        Assert.True(data.IsInvoking("CanShowInterAd"));
+        foreach (Button close in Object.FindObjectsOfType<Button>().Where(b => b.name == "close").ToArray())
+            close.onClick.Invoke();                   // the shown ad's close
     }
 }

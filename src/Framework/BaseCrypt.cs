@@ -23,6 +23,7 @@ namespace Framework
 		{
 			var transform = this.Impl.CreateEncryptor ();
 			byte[] res = transform.TransformFinalBlock (data, 0, data.Length);
+			transform.Dispose ();
 			return res;
 		}
 
@@ -30,6 +31,7 @@ namespace Framework
 		{
 			var transform = this.Impl.CreateDecryptor ();
 			byte[] res = transform.TransformFinalBlock (data, 0, data.Length);
+			transform.Dispose ();
 			return res;
 		}
 	}

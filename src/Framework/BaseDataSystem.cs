@@ -34,9 +34,8 @@ public class BaseDataSystem : SystemBase
 	protected bool canShowInterAd = true;
 
 	public virtual void ShowInterAd(){
-		bool can = true;
-		// can is already true and never set false, so the minimum-level check does not change
-		// whether an ad is shown.
+		bool can = false;
+		// An ad is shown only once the first mode's score reaches the minimum level.
 		if(modes.Length>0){
 			ModeConfig mode = modes[0];
 			int s = GetScore(mode.name);

@@ -126,9 +126,9 @@ namespace Framework
 
 		public void EmitEvent( string name, params object[] args ) {
 			if ( events.ContainsKey( name ) ) {
-				List<EventDelegate> cbs = events[name];
-				// The loop reads Count on every pass, so a callback that removes itself during
-				// emit makes the next callback be skipped.
+				// A copy is walked, so a callback that removes itself during emit does not make
+				// the next callback be skipped.
+				List<EventDelegate> cbs = new List<EventDelegate>( events[name] );
 				for ( int i = 0; i < cbs.Count; i++ ) {
 					EventDelegate cb = cbs[i];
 					cb( args );

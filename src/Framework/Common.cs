@@ -230,6 +230,7 @@ namespace Framework
 
 			string path = FileUtility.persistentPath + file;
 			File.WriteAllBytes( path, screenShot.EncodeToPNG() );
+			Object.Destroy( screenShot );
 		}
 
 		#region Input
@@ -325,7 +326,14 @@ namespace Framework
 				if ( totalWeight == 0 ) {
 					rindex = Random.Range( 0, c );
 				} else {
-					rindex = RandomWeight( weights, totalWeight );
+					// The weights follow the items still in the pool, in their shuffled positions.
+					int[] poolWeights = new int[c];
+					int poolTotal = 0;
+					for ( int j = 0; j < c; j++ ) {
+						poolWeights[j] = weights[o[j]];
+						poolTotal += poolWeights[j];
+					}
+					rindex = RandomWeight( poolWeights, poolTotal );
 				}
 				// 将随机数放入结果数组
 				s[i] = o[rindex];

@@ -63,7 +63,7 @@ namespace Framework
 
         public override void ShowInterAd()
         {
-            bool show = true;
+            bool show = false;
             if (modes.Length > 0)
             {
                 ModeConfig m = modes[0];

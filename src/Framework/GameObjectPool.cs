@@ -63,7 +63,7 @@ namespace Framework
 		protected override void RemoveObject( GameObject v ) {
 			// A returned object is parented under the (possibly inactive) container; InitObject
 			// unparents it on reuse.
-			v.transform.SetParent( container );
+			v.transform.SetParent( Container );
 			base.RemoveObject( v );
 		}
 

@@ -221,7 +221,11 @@ namespace Framework
 		{
 			if (index == -1)
 			{
+#if UNITY_IOS
+				AdsPlatform p = AdsPlatform.IOS;
+#else
 				AdsPlatform p = AdsPlatform.Android;
+#endif
                 int n = adsConfig.Length;
                 for (int i = 0; i < n; i++)
                 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 
 namespace Framework
@@ -26,10 +27,12 @@ namespace Framework
 
         private static DataType GetDataType(Type t)
         {
-            // Decimal, enums and DateTime are not primitive, so they fall through to Class.
-            if (t.IsPrimitive || t == typeString)
+            // Decimal, enums and DateTime are not primitive, but they are values too.
+            if (t.IsPrimitive || t == typeString || t.IsEnum || t == typeof(decimal) || t == typeof(DateTime))
                 return DataType.Base;
-            // Only generic types are checked, so a plain T[] array is treated as Class.
+            // A plain T[] array is an Array too.
+            if (t.IsArray)
+                return DataType.Array;
             if (t.IsGenericType)
             {
                 Type gt = t.GetGenericTypeDefinition();
@@ -45,11 +48,18 @@ namespace Framework
 
         private static object ToJsonObject(object obj)
         {
-            // obj must not be null; a null member value throws here.
+            // A null member value is written as null.
+            if (obj == null)
+                return null;
             Type t = obj.GetType();
             switch (GetDataType(t))
             {
                 case DataType.Base:
+                    // An enum is written as its number, a decimal and a DateTime as invariant text.
+                    if (t.IsEnum)
+                        return Convert.ToInt64(obj);
+                    if (t == typeof(decimal) || t == typeof(DateTime))
+                        return ((IFormattable)obj).ToString(t == typeof(DateTime) ? "o" : null, CultureInfo.InvariantCulture);
                     return obj;
                 case DataType.Array:
                     {
@@ -104,9 +114,21 @@ namespace Framework
                 case DataType.Base:
                     // Convert.ChangeType needs IConvertible; JSON numbers are narrowed here, for
                     // example a double becomes an int.
-                    return Convert.ChangeType(obj, type);
+                    if (type.IsEnum)
+                        return Enum.ToObject(type, obj);
+                    if (type == typeof(DateTime))
+                        return DateTime.Parse((string)obj, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
+                    return Convert.ChangeType(obj, type, CultureInfo.InvariantCulture);
                 case DataType.Array:
                     {
+                        // A plain array is read as a list of its element type, then copied.
+                        if (type.IsArray)
+                        {
+                            var items = (System.Collections.IList)FromJsonObject(obj, typeof(List<>).MakeGenericType(type.GetElementType()));
+                            var result = Array.CreateInstance(type.GetElementType(), items.Count);
+                            items.CopyTo(result, 0);
+                            return result;
+                        }
                         var des = instance == null ? Activator.CreateInstance(type) : instance;
                         var array = (JsonArray)obj;
                         if (array != null)

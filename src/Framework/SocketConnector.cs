@@ -26,9 +26,9 @@ public class SocketConnector: NetConnector
 
     public bool Create(AddressFamily family = AddressFamily.InterNetwork, SocketType type = SocketType.Stream)
     {
-        // Any previous socket is released first. Close only acts if the status is not
-        // Disconnected.
-        Close(string.Empty);
+        // Any previous socket is released first, without closing the connect that is under way.
+        if (s != null)
+            s.Close();
         s = new Socket(family, type, ProtocolType.IP);
         s.SendBufferSize = SEND_BUF_SIZE;
         s.ReceiveBufferSize = RECV_BUF_SIZE;
@@ -42,7 +42,7 @@ public class SocketConnector: NetConnector
 
     public override void Close(string err = "")
     {
-        if (status != Status.Disconnected)
+        if (status != Status.Disconnected && status != Status.Closed)
         {
             if (s != null)
             {
@@ -59,9 +59,9 @@ public class SocketConnector: NetConnector
 
     public override bool Connect()
     {
-        // Only a connector in the Disconnected state starts a connection. Closed also counts as
-        // not disconnected, so a closed connector returns true without reconnecting.
-        if (status != Status.Disconnected)
+        // Only a connector in the Disconnected or Closed state starts a connection, so a closed
+        // connector reconnects.
+        if (status != Status.Disconnected && status != Status.Closed)
             return true;
         status = Status.Connecting;
         Debug.Log(string.Format("connecting {0}:{1}", remoteHost, remotePort));

@@ -18,12 +18,12 @@ namespace Framework
         public override event OnData onData;
 
         /// <summary>
-        /// Returns true even if a connection is already in progress or the connector is closed. DNS
-        /// errors arrive in the callback.
+        /// Returns true even if a connection is already in progress; a closed connector connects
+        /// again. DNS errors arrive in the callback.
         /// </summary>
         public override bool Connect()
         {
-            if (status == Status.Disconnected)
+            if (status == Status.Disconnected || status == Status.Closed)
             {
                 status = Status.Connecting;
                 Dns.BeginGetHostAddresses(remoteHost, OnDnsGetHostAddressesComplete, null); 
@@ -33,7 +33,7 @@ namespace Framework
 
         public override void Close(string err = "")
         {
-            if (status != Status.Disconnected)
+            if (status != Status.Disconnected && status != Status.Closed)
             {
                 if (networkStream != null)
                 {
@@ -84,12 +84,12 @@ namespace Framework
             {
                 tcpClient.EndConnect(result);
                 networkStream = tcpClient.GetStream();
-                // The first read is started before the status becomes Connected, so data could
-                // arrive before onConnect fires.
-                networkStream.BeginRead(readBuffer, 0, readBuffer.Length, OnReadCallBack, readBuffer);
                 status = Status.Connected;
                 if (onConnect != null)
                     onConnect();
+                // The first read is started once the status is Connected and onConnect has fired,
+                // so no data arrives before them.
+                networkStream.BeginRead(readBuffer, 0, readBuffer.Length, OnReadCallBack, readBuffer);
             }
             catch (Exception e)
             {
@@ -99,9 +99,17 @@ namespace Framework
 
         protected void OnReadCallBack(IAsyncResult result)
         {
-            // EndRead is not guarded, so an exception here, such as one after Close, escapes the
-            // callback.
-            int numberOfBytesRead = networkStream.EndRead(result);
+            // A reset or closed stream throws here; it closes the connector.
+            int numberOfBytesRead = 0;
+            try
+            {
+                numberOfBytesRead = networkStream.EndRead(result);
+            }
+            catch (Exception e)
+            {
+                Close("Read error: " + e.Message);
+                return;
+            }
             if (numberOfBytesRead <= 0)
             {
                 Close("Connection is closed by server.");
