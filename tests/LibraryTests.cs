@@ -122,6 +122,12 @@ public class LibraryTests
         script.OnEvent("lib_test", cb);
         script.EmitEvent("lib_test", 3);
         Assert.Equal(5, n);
+        once = a => Common.OffEvent("lib_test", once);   // and so does one of the App's
+        Common.OnEvent("lib_test", once);
+        Common.OnEvent("lib_test", cb);
+        Common.EmitEvent("lib_test", 1);
+        Common.OffEvent("lib_test", cb);
+        Assert.Equal(6, n);
     }
 
     [Fact]

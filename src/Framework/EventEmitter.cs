@@ -38,9 +38,10 @@ namespace Framework
             List<EventDelegate> cbs = null;
             if (events.TryGetValue(name, out cbs))
             {
-                for (int i = 0; i < cbs.Count; i++)
+                // A copy is walked, so a callback that removes itself does not make the next one miss it.
+                foreach (EventDelegate cb in cbs.ToArray())
                 {
-                    cbs[i](args);
+                    cb(args);
                 }
             }
         }
