@@ -151,8 +151,8 @@ public class GameTests
         Assert.Equal(18, Age(d));
         Play.Run("wait 2.5", data: d);
         Assert.Equal(18, Age(d));
-        string o = Play.Run("wait 1;screen", data: Play.Saved("{\"guide\":4,\"rec0\":\"{broken\"}"));
-        Assert.Contains("Your save was damaged. A new life starts with 10000 bonus money.", o);
+        foreach (string rec in new[] { "{broken", "\\\"\\\\u{ab}\\\"" })   // the second one's error message holds braces
+            Assert.Contains("Your save was damaged. A new life starts with 10000 bonus money.", Play.Run("wait 1;screen", data: Play.Saved("{\"guide\":4,\"rec0\":\"" + rec + "\"}")));
     }
 
     [Fact]
@@ -180,12 +180,11 @@ public class GameTests
     }
 
     [Fact]
-    public void LevelSelect_PagesWrapAndALockedLevelSays()
+    public void LevelSelect_PagesWrapAndTheLastLevelStarts()
     {
-        string[] p = Play.Parts(Play.Run("wait 1;click btnNeutral;click back;wait 0.1;click level1;wait 0.1;screen;|;click btnNeutral;click next;wait 0.1;screen;|;" +
-            "click prev;wait 0.1;screen;|;click next;click level0;wait 0.5;screen", data: Play.Saved("{\"guide\":4,\"score_0\":9}")));
+        string[] p = Play.Parts(Play.Run("wait 1;click btnNeutral;click back;wait 0.1;screen;|;click next;wait 0.1;screen;|;" +
+            "click prev;wait 0.1;screen;|;click level1;wait 0.5;screen", data: Play.Saved("{\"guide\":4,\"score_0\":9}")));
         Assert.Contains("[level1] 10", p[0]);
-        Assert.Contains("More levels coming soon.", p[0]);
         Assert.Contains("[level3] 4", p[1]);
         Assert.Contains("[level1] 10", p[2]);
         Assert.DoesNotContain("UILevel", p[3]);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using Framework;
@@ -141,5 +142,33 @@ public class CacheTests
         pool.Delete(a);
         Assert.Same(a, pool.New("cube"));
         Assert.NotSame(a, pool.New("cube"));
+    }
+
+    [Fact]
+    public void Controls_OnePagePagerButtonDraggedOffAndCentredFanStick()
+    {
+        var pager = new GameObject("pager");
+        var content = new GameObject("content");             // as wide as the pager: one page
+        content.transform.SetParent(pager.transform);
+        typeof(UnityEngine.UI.ScrollRect).GetField("m_Content", BindingFlags.NonPublic | BindingFlags.Instance)
+            .SetValue(pager.AddComponent<UnityEngine.UI.ScrollRect>(), content.transform);
+        var pages = pager.AddComponent<PageCtrl>();
+        var button = new GameObject("held").AddComponent<ButtonCtrl>();
+        button.virtualButton = "held";
+        var stick = new GameObject("stick");
+        var joystick = stick.AddComponent<VirtualJoystick>();
+        joystick.imgBg = new GameObject("bg").AddComponent<UnityEngine.UI.Image>();
+        joystick.joystickType = VirtualJoystick.JoystickTouchType.Button;
+        joystick.buttonMethod = VirtualJoystick.JoystickTouchButtonMethod.Fan;
+        Engine.Frame();
+        pages.OnBeginDrag(null);
+        pages.OnEndDrag(null);
+        Assert.Equal(0, ((Vector2)typeof(PageCtrl).GetField("targetNormalizedPosition", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pages)).x);
+        button.OnPointerDown(null);
+        button.OnPointerExit(null);                          // dragged off, then released elsewhere: no click
+        button.OnPointerUp(null);
+        Assert.False(button.Down || UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.GetButton("held"));
+        stick.GetComponent<EventTriggerListener>().OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null));   // at the centre, dead zone 0
+        foreach (var o in new[] { pager, button.gameObject, stick, joystick.imgBg.gameObject }) UnityEngine.Object.Destroy(o);
     }
 }

@@ -33,6 +33,12 @@ public class ServiceTests
         Engine.Frame();
         Assert.Equal("Village", place.text);
         Assert.Equal(10, Record.Get("lang", -1));
+        var power = new GameObject("power").AddComponent<Text>().gameObject.AddComponent<TextCtrl>();
+        power.textId = "9062";
+        power.SetTextFormat(5);
+        Engine.Frame();                              // its Start comes after the format and keeps it
+        Assert.Equal("My power 5", power.t.text);
+        Object.Destroy(power.gameObject);
     }
 
     [Fact]

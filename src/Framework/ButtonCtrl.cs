@@ -73,7 +73,8 @@ public class ButtonCtrl : BaseCtrl {
 	}
 
 	/// <summary>
-	/// Up and exit only cancel pending long-press and repeat invokes.
+	/// Up and exit cancel pending long-press and repeat invokes; exit also ends a press, since a
+	/// release off the button gets no click.
 	/// </summary>
 	public virtual void OnPointerUp(PointerEventData eventData){
 		OnBtnCancel();
@@ -84,6 +85,15 @@ public class ButtonCtrl : BaseCtrl {
 	
 	public virtual void OnPointerExit(PointerEventData eventData){
 		OnBtnCancel();
+		if(down) {
+			down = false;
+			if(virtualButton.Length > 0) {
+				CrossPlatformInputManager.SetButtonUp(virtualButton);
+			}
+			if(notifyUpDown) {
+				ReflectionUtility.GetMemberValue(Window, "On" + name + "Up");
+			}
+		}
 	}
 
 	protected override void Enable(bool en) {

@@ -8,15 +8,13 @@ public class PageBase : BaseScript {
 	public UnityEvent onActivate, onDeactivate;
 
 	public virtual void OnActivate() {
-		// Events fire only when persistent listeners exist, so listeners added only at runtime are
-		// not called.
-		if(onActivate.GetPersistentEventCount() > 0) {
+		if(onActivate != null) {
 			onActivate.Invoke();
 		}
 	}
 
 	public virtual void OnDeactivate() {
-		if(onDeactivate.GetPersistentEventCount() > 0) {
+		if(onDeactivate != null) {
 			onDeactivate.Invoke();
 		}
 	}

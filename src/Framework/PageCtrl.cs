@@ -180,8 +180,8 @@ namespace Framework
             if (pageSize.x > 0)
             {
                 int totalPageCountX = Mathf.RoundToInt(pageTotal.x) - 1;
-                // Rounds to the nearest page stop. With exactly one page this is 0/0, giving NaN.
-                targetNormalizedPosition.x = Mathf.Round(normalizedPos.x * totalPageCountX) / totalPageCountX;
+                // Rounds to the nearest page stop; with exactly one page the only stop is 0.
+                targetNormalizedPosition.x = totalPageCountX > 0 ? Mathf.Round(normalizedPos.x * totalPageCountX) / totalPageCountX : 0;
                 targetNormalizedPosition.x = Mathf.Clamp(targetNormalizedPosition.x, 0, 1);
             }
             else
@@ -191,7 +191,7 @@ namespace Framework
             if (pageSize.y > 0)
             {
                 int totalPageCountY = Mathf.RoundToInt(pageTotal.y) - 1;
-                targetNormalizedPosition.y = Mathf.Round(normalizedPos.y * totalPageCountY) / totalPageCountY;
+                targetNormalizedPosition.y = totalPageCountY > 0 ? Mathf.Round(normalizedPos.y * totalPageCountY) / totalPageCountY : 0;
                 targetNormalizedPosition.y = Mathf.Clamp(targetNormalizedPosition.y, 0, 1);
             }
             else

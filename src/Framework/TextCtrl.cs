@@ -94,7 +94,7 @@ namespace Framework {
         {
             base.Active();
             if(autoSetText && textId.Length > 0)
-                SetText(textId);
+                UpdateText();
         }
 
         protected override void OnChangeLanguage(object[] args)

@@ -28,6 +28,7 @@ namespace Framework
             }
             set
             {
+                renderMode = value;
                 canvas.renderMode = value;
             }
         }

@@ -109,9 +109,9 @@ public class VirtualJoystick : MonoBehaviour
 	/// </summary>
 	private void UpdateVirtualAxes(float x, float y)
 	{
-		if (useX)
+		if (horizontalVirtualAxis != null)
 			horizontalVirtualAxis.Update(x);
-		if (useY)
+		if (verticalVirtualAxis != null)
 			verticalVirtualAxis.Update(y);
 	}
 
@@ -166,7 +166,7 @@ public class VirtualJoystick : MonoBehaviour
 		if (buttonMethod == JoystickTouchButtonMethod.Fan) {
 			// minRadius2 is already squared and scaled by the radius in Start, so it compares
 			// directly with the squared offset.
-			if (x * x + y * y >= minRadius2) {
+			if (x * x + y * y > minRadius2) {
 				var i = AxisToRegion (x, y);
 				var axis = buttonAxes [i];
 				var f = joystickRadius > 0 ? joystickRadius : 1;

@@ -84,6 +84,7 @@ namespace Framework.AlsaTia.Small
                 player = new Role();
                 player.Deserialize(string.Empty, (JsonObject)root["player"]);
                 JsonArray array = (JsonArray)root["placeIds"];
+                placeIds.Clear();
                 foreach (var o in array)
                 {
                     string s = o.AsString();
@@ -150,7 +151,7 @@ namespace Framework.AlsaTia.Small
             catch(System.Exception e)
             {
                 ClearRecord();
-                Debug.LogErrorFormat("init player failed:" + e.Message);
+                Debug.LogErrorFormat("init player failed:{0}", e.Message);
                 Debug.LogWarning(e.StackTrace);
                 _InitPlayer();
                 UIDialog.ShowDialog1(G.F(2057, errorBonusMoney));

@@ -46,8 +46,8 @@ namespace Framework.AlsaTia.Small
             // page 1 with 12 buttons is level 15.
             int id = go.name.GetIndex() + page * PageSize + 1;
             int maxOpened = GameBase.GetScore("0") + 1;
-            // Level ids must stay below totalLevel to start; otherwise a dialog is shown.
-            if (id < totalLevel)
+            // Level ids up to totalLevel start; otherwise a dialog is shown.
+            if (id <= totalLevel)
             {
                 this.Hide();
                 var param = id.ToString() + ";0";
