@@ -62,9 +62,9 @@ namespace Framework.AlsaTia.Small
 				// GetWindow is asked not to create it.
 				UILevel ws = (UILevel)Framework.App.UI.GetWindow("UILevel", false);
 				// Id must be a numeric string; int.Parse throws otherwise. Replays instead of
-				// advancing once level reaches totalLevel.
+				// advancing past totalLevel.
 				int level = int.Parse(GameBase.active.Id) + 1;
-				if (level < ws.totalLevel)
+				if (level <= ws.totalLevel)
 				{
 					gb.SetStartParam(level.ToString(), "0");
 					gb.StartGame();
