@@ -40,7 +40,7 @@ public class App : BaseScript{
 			launched = true;
 			print("app launching.");
 			GameObject prefab = Resources.Load("App") as GameObject;
-			GameObject go = Instantiate(prefab) as GameObject;
+			GameObject go = Instantiate(prefab);
 			go.name = "App";
 			// The App object survives scene loads; systems added as components live as long as it
 			// does.

@@ -29,7 +29,7 @@ namespace Framework
                 // Built on first access, then reused by every later call.
                 if (md5 == null)
                 {
-                    md5 = (MD5Hash)(object)HashFactory.Create("md5");
+                    md5 = (MD5Hash)HashFactory.Create("md5");
                 }
                 return md5;
             }
@@ -51,7 +51,7 @@ namespace Framework
             {
                 if (sha256 == null)
                 {
-                    sha256 = (SHA256Hash)(object)HashFactory.Create("sha256");
+                    sha256 = (SHA256Hash)HashFactory.Create("sha256");
                 }
                 return sha256;
             }

@@ -44,8 +44,7 @@ namespace Framework
 
 		public override GameObject CreateObject( string k ) {
 			GameObject prefab = GetPrefab( k );
-			GameObject go = (GameObject)GameObject.Instantiate( prefab );
-			return go;
+			return GameObject.Instantiate( prefab );
 		}
 
 		protected override IObjectPoolEntity GetObjectEntity( GameObject v ) {

@@ -75,8 +75,7 @@ public class ObjectPool<K, V>{
 	{
 		// 默认，如果是从IObjectPoolEntity
 		if(v is IObjectPoolEntity){
-			IObjectPoolEntity e = (IObjectPoolEntity)v;
-			return e;
+			return (IObjectPoolEntity)v;
 		}
 		return null;
 	}

@@ -57,9 +57,7 @@ namespace Framework
 
 		public static  string GetUrlApp()
 		{
-			string url = string.Empty;
-			url = "http://apps.example/app/detail?id=" + Application.bundleIdentifier;
-			return url;
+			return "http://apps.example/app/detail?id=" + Application.bundleIdentifier;
 		}
 
 		public static  void ShowGame()
@@ -70,8 +68,7 @@ namespace Framework
 
 		public static  void ShowComment()
 		{
-			string url = string.Empty;
-			url = "http://apps.example/app/detail?id=" + Application.bundleIdentifier + "&comment=1";
+			string url = "http://apps.example/app/detail?id=" + Application.bundleIdentifier + "&comment=1";
 			Application.OpenURL(url);
 		}
 
@@ -211,7 +208,7 @@ namespace Framework
 		{
 			if (b)
 			{
-				ShowAd((int)AdsType.Banner, false);
+				ShowAd(AdsType.Banner, false);
 				Record.Set("noads", b ? 1 : 0);
 			}
 			noads = b;

@@ -47,7 +47,7 @@ namespace Framework
 			if ( !src ) {
 				// A new source is only made when no source name starts with prefix. Such sources
 				// are tracked and auto-destroyed.
-				GameObject go = (GameObject)GameObject.Instantiate( prefabAudioSource );
+				GameObject go = GameObject.Instantiate( prefabAudioSource );
 				src = go.GetComponent<AudioSource>();
 				destroy = true;
 				playingSounds.Add( src );

@@ -166,7 +166,7 @@ namespace Framework
         {
             if (!parent)
                 parent = GetContainer(UIShowLevel.Default).gameObject;
-            GameObject go = (GameObject)Instantiate(GetPrefab(name));
+            GameObject go = Instantiate(GetPrefab(name));
             go.name = windowName;
             go.transform.SetParent(parent.transform, false);
             UIWindow w = go.GetComponent<UIWindow>();

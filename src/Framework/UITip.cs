@@ -23,8 +23,8 @@ namespace Framework
         {
             sTip = s;
             Setup();
-            int id = instanceCount++;
-            UIContainer c = App.UI.GetContainer((int)level);
+            instanceCount++;
+            UIContainer c = App.UI.GetContainer(level);
             
             GameObject go = Common.PoolCreate("UITip");
             go.transform.SetParent(c.transform, false);

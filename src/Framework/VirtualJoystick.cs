@@ -46,8 +46,7 @@ public class VirtualJoystick : MonoBehaviour
 		// After the 45-degree shift the angle lies in (-PI/2, 3PI/2]; dividing by PI/2 and adding
 		// 1 gives 0..4, and the modulo folds 4 back to 0. Example: straight up gives PI/2 + PI/4,
 		// times 2/PI is 1.5, plus 1 truncates to 2.
-		var r = (int)(radian / Mathf.PI * 2 + 1) % 4;
-		return r;
+		return (int)(radian / Mathf.PI * 2 + 1) % 4;
 	}
 
 	protected bool useX = true;
