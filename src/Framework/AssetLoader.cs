@@ -38,7 +38,7 @@ namespace Framework
 
             {
 
-                if (url.StartsWith("res://"))
+                if (url.StartsWith(LoadRes.RES_PREFIX))
 
                     loader = new LoadRes(url);
 
@@ -82,7 +82,7 @@ namespace Framework
 
         {
 
-            if (url.StartsWith("res://"))
+            if (url.StartsWith(LoadRes.RES_PREFIX))
 
                 return LoadRes.LoadSync(url);
 

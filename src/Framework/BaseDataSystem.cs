@@ -48,7 +48,7 @@ public class BaseDataSystem : SystemBase
 			// After an ad, further ones are blocked for interAdSec seconds; a blocked call without
 			// a pending reset schedules one.
 			if(canShowInterAd){
-				SDKSystem.ShowAd(1, true);
+				SDKSystem.ShowAd(AdsType.Inter, true);
 				canShowInterAd = false;
 				this.Invoke("CanShowInterAd", interAdSec);
 			}else if(!IsInvoking("CanShowInterAd")){

@@ -21,7 +21,7 @@ namespace Framework
 
             if (url.StartsWith(RES_PREFIX))
 
-                url = url.Substring(6);
+                url = url.Substring(RES_PREFIX.Length);
 
 
 
@@ -76,7 +76,7 @@ namespace Framework
 
             if (url.StartsWith(RES_PREFIX))
 
-                url = url.Substring(6);
+                url = url.Substring(RES_PREFIX.Length);
 
 
 

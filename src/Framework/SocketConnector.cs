@@ -115,9 +115,9 @@ public class SocketConnector: NetConnector
         }
         catch (SocketException e)
         {
-            // 10035 means would block and 10036 means in progress: a non-blocking connect is still
-            // pending, so Update finishes it and timeMark starts the timeout.
-            if (((int)e.SocketErrorCode).Equals(10035) || ((int)e.SocketErrorCode).Equals(10036))
+            // Would block or in progress: a non-blocking connect is still pending, so Update
+            // finishes it and timeMark starts the timeout.
+            if (e.SocketErrorCode == SocketError.WouldBlock || e.SocketErrorCode == SocketError.InProgress)
             {
                 timeMark = DateTime.Now;
             }
@@ -149,7 +149,7 @@ public class SocketConnector: NetConnector
         }
         catch (SocketException e)
         {
-            if (((int)e.SocketErrorCode).Equals(10035))
+            if (e.SocketErrorCode == SocketError.WouldBlock)
             {
                 // A would-block send or a partial send closes the connection, because any unsent
                 // bytes cannot be retried.
@@ -190,7 +190,7 @@ public class SocketConnector: NetConnector
                 catch (SocketException e)
                 {
                     // Would block means no data yet: readLen stays -1 and this frame is skipped.
-                    if (((int)e.SocketErrorCode).Equals(10035))
+                    if (e.SocketErrorCode == SocketError.WouldBlock)
                     {
                     }
                     else
@@ -207,8 +207,7 @@ public class SocketConnector: NetConnector
                 else if (readLen > 0)
                 {
                     bufferLen += readLen;
-                    int handled = -1;
-                    handled = Handle(buffer, bufferOffset, bufferLen - bufferOffset);
+                    int handled = Handle(buffer, bufferOffset, bufferLen - bufferOffset);
                     if (handled >= 0)
                     {
                         bufferOffset = handled;

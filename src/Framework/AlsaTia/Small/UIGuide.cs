@@ -43,7 +43,7 @@ namespace Framework.AlsaTia.Small
 
         public override void OnShow()
         {
-            SDKSystem.ShowAd(0, false);
+            SDKSystem.ShowAd(AdsType.Banner, false);
             guiding = true;
             btnSkip.SetActive(false);
             // A numeric Param shows that single page locked, with no tabs and no hide button; an
@@ -75,7 +75,7 @@ namespace Framework.AlsaTia.Small
         {
             guiding = false;
             if(Framework.App.UI.IsShowing("UIStart"))
-            SDKSystem.ShowAd(0, true);
+            SDKSystem.ShowAd(AdsType.Banner, true);
             ActivatePage(pageCtrl.CurSel, false);
             curPage = -1;
             btnSkip.transform.FindChild("Text").localScale = Vector3.one;
