@@ -24,9 +24,9 @@ namespace Framework
 
         public static implicit operator BufferBuilder(byte[] buffer)
         {
-            BufferBuilder redBuffer = new BufferBuilder();
-            redBuffer.Push(buffer);
-            return redBuffer;
+            BufferBuilder builder = new BufferBuilder();
+            builder.Push(buffer);
+            return builder;
         }
 
         public byte[] Byte {

@@ -66,8 +66,8 @@ public static class ClassExtention {
 		}
 
 		// 深度优先搜索
-		int q = t.childCount;
-		for (int i = 0; i < q; i++)
+		int count = t.childCount;
+		for (int i = 0; i < count; i++)
 		{
 			Transform c = t.GetChild (i);
 			if (!VisitTransform (c, cb))
@@ -81,10 +81,10 @@ public static class ClassExtention {
 
     // 移除子项
     public static void RemoveChildren(this Transform t){
-        int q = t.childCount;
+        int count = t.childCount;
         // Iterates backwards over the current child count; Destroy is deferred, so children still
         // count until the frame ends.
-        for(int i = q - 1; i >= 0; i--){
+        for(int i = count - 1; i >= 0; i--){
             GameObject.Destroy(t.GetChild(i).gameObject);
         }
     }

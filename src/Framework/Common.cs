@@ -184,10 +184,10 @@ namespace Framework
 		}
 
 		public static string String( string id ) {
-			JsonObject _arr = Framework.App.Config.GetJson( "lang", id );
+			JsonObject row = Framework.App.Config.GetJson( "lang", id );
 			// Entries are keyed by the enum's integer value. A literal "\n" in config becomes a
 			// real newline.
-			return _arr == null ? "Missing String" : _arr[((int)appLanguage).ToString()].ToString().Replace("\\n","\n");
+			return row == null ? "Missing String" : row[((int)appLanguage).ToString()].ToString().Replace("\\n","\n");
 		}
 
 		public static string String( int id ) {
@@ -264,11 +264,11 @@ namespace Framework
 		public static void VisitField( string f, OnVisitField cb, char sep = '-' ) {
 			if ( f.Length > 0 ) {
 				// Parses "a-b;c-d" into groups ["a","b"] and ["c","d"], skipping empty groups.
-				string[] arr = f.Split( new char[] { ';' } );
-				foreach ( string arr2 in arr ) {
-					if ( arr2.Length > 0 ) {
-						string[] arr3 = arr2.Split( new char[] { sep } );
-						cb( arr3 );
+				string[] groups = f.Split( new char[] { ';' } );
+				foreach ( string group in groups ) {
+					if ( group.Length > 0 ) {
+						string[] parts = group.Split( new char[] { sep } );
+						cb( parts );
 					}
 				}
 			}
@@ -393,8 +393,7 @@ namespace Framework
 
 		public static int XOR_CODE = 174;
 		public static int XOR( int i ) {
-			int i2 = i ^ XOR_CODE; // for encryption or decryption
-			return i2;
+			return i ^ XOR_CODE; // for encryption or decryption
 		}
 		#endregion
 	}

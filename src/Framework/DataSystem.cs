@@ -102,11 +102,11 @@ namespace Framework
             set { Record.Set("guide", value); }
         }
 
-        public void Guide(int s)
+        public void Guide(int step)
         {
-            if (s == GuideStep)
+            if (step == GuideStep)
             {
-                switch (s)
+                switch (step)
                 {
                     case 0:
                         UIContainer c = App.UI.GetContainer(UIShowLevel.Front1);

@@ -17,7 +17,7 @@ namespace Framework
 		public UIPointerEventDelegate onPointerExit;
 		public UIPointerEventDelegate onPointerUp;
 		public UIPointerEventDelegate onPointerClick;
-		public UIPointerEventDelegate onSroll;
+		public UIPointerEventDelegate onScroll;
 
 		public UICheckDragDelegate onInitializePotentialDrag;
 		public UIGetDragDelegate onGetDrag;
@@ -74,7 +74,7 @@ namespace Framework
 
 		public void OnScroll(PointerEventData eventData)
 		{
-			if (onSroll != null) onSroll(eventData);
+			if (onScroll != null) onScroll(eventData);
 		}
 
 		#endregion

@@ -204,11 +204,11 @@ namespace Framework
         /// </summary>
         private void UpdatePageSize()
         {
-            Vector2 siz = GetComponent<RectTransform>().GetSize();
+            Vector2 size = GetComponent<RectTransform>().GetSize();
             // -1 means use this control's own size along that axis.
             if (initPageSize.x == -1)
             {
-                pageSize.x = siz.x;
+                pageSize.x = size.x;
             }
             else
             {
@@ -216,7 +216,7 @@ namespace Framework
             }
             if (initPageSize.y == -1)
             {
-                pageSize.y = siz.y;
+                pageSize.y = size.y;
             }
             else
             {
@@ -245,16 +245,16 @@ namespace Framework
         {
             if (scrollRect.content)
             {
-                Vector2 sze = scrollRect.content.GetSize();
+                Vector2 contentSize = scrollRect.content.GetSize();
                 if (pageSize.x > 0)
                 {
                     // Page count is the content size over page size and can be fractional; the
                     // getters round it.
-                    pageTotal.x = sze.x / pageSize.x;
+                    pageTotal.x = contentSize.x / pageSize.x;
                 }
                 if (pageSize.y > 0)
                 {
-                    pageTotal.y = sze.y / pageSize.y;
+                    pageTotal.y = contentSize.y / pageSize.y;
                 }
             }
         }

@@ -59,10 +59,10 @@ namespace Framework
                 textContent.SetTextRaw(value);
                 // The text must be set first so preferredHeight reflects it; the box height then
                 // grows or shrinks to fit the content.
-                RectTransform trans2 = (RectTransform)textContent.transform;
-                Vector2 size = trans2.GetSize();
+                RectTransform contentRect = (RectTransform)textContent.transform;
+                Vector2 size = contentRect.GetSize();
                 size.y = textContent.t.preferredHeight;
-                trans2.SetSize(size);
+                contentRect.SetSize(size);
             }
         }
 
@@ -90,7 +90,7 @@ namespace Framework
             // The counter only ever increases, so each dialog gets a distinct name, such as
             // UIDialog0, then UIDialog1.
             int newId = instanceCount++;
-            UIContainer container = App.UI.GetContainer((int)level);
+            UIContainer container = App.UI.GetContainer(level);
             UIWindow window = App.UI.Show("UIDialog", container.gameObject, "UIDialog" + newId, string.Empty);
             // Set so a dialog is closed, not just hidden, once any button dismisses it.
             window.closeWhenHide = true;

@@ -109,9 +109,9 @@ namespace Framework.AlsaTia
 
 				// startParam holds "id;mode". An empty string gives id "" and mode "0", because
 				// Split returns one empty element.
-				string[] tya = startParam.Split( ';' );
-				id = tya.Length > 0 ? tya[0] : "0";
-				mode = tya.Length > 1 ? tya[1] : "0";
+				string[] parts = startParam.Split( ';' );
+				id = parts.Length > 0 ? parts[0] : "0";
+				mode = parts.Length > 1 ? parts[1] : "0";
 
 				started = true;
 				// started is set before _Start so that code run by the start hooks already sees

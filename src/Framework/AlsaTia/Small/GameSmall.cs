@@ -38,18 +38,18 @@ namespace Framework.AlsaTia.Small
         public void Save(int i = 0)
         {
             JsonObject root = new JsonObject();
-            JsonObject player = new JsonObject();
-            this.player.Serialize(player);
-            root["player"] = player;
+            JsonObject json = new JsonObject();
+            player.Serialize(json);
+            root["player"] = json;
             JsonArray array = new JsonArray();
             root["placeIds"] = array;
             foreach (string id in placeIds)
             {
                 array.Add(id);
             }
-            player = new JsonObject();
-            place.Serialize(player);
-            root["place"] = player;
+            json = new JsonObject();
+            place.Serialize(json);
+            root["place"] = json;
             root["placeId"] = placeId;
             root["round"] = round;
             root["curFight"] = curFight;
@@ -57,16 +57,16 @@ namespace Framework.AlsaTia.Small
             root["system"] = array;
             foreach (GameSystem sys in systems)
             {
-                player = new JsonObject();
-                sys.Serialize(player);
-                array.Add(player);
+                json = new JsonObject();
+                sys.Serialize(json);
+                array.Add(json);
             }
 
-            player = new JsonObject();
-            root["stats"] = player;
+            json = new JsonObject();
+            root["stats"] = json;
             foreach (var kv in stats)
             {
-                player[kv.Key] = kv.Value;
+                json[kv.Key] = kv.Value;
             }
 
             string d = root.ToString();
@@ -241,8 +241,8 @@ namespace Framework.AlsaTia.Small
                 // result ends the game.
                 if (!ra.Fighted && round >= ra.round)
                 {
-                    var fp = player.FightAppointed(ra);
-                    if(fp == 0)
+                    var result = player.FightAppointed(ra);
+                    if(result == 0)
                         NextFight();
                     else
                     {
@@ -260,8 +260,8 @@ namespace Framework.AlsaTia.Small
             FightAppoint fa = fightAppoint[curFight];
             if(round == fa.roundAppoint)
             {
-                string[] apps = fa.role.Split(';');
-                string id = apps[Common.RandomValue(apps.Length)];
+                string[] roleIds = fa.role.Split(';');
+                string id = roleIds[Common.RandomValue(roleIds.Length)];
                 RoleSystem rs = RoleSystem.active;
                 Role r = rs.GetRole(id);
                 // An empty result means the appointment was refused and is only logged. Otherwise,
@@ -315,9 +315,9 @@ namespace Framework.AlsaTia.Small
         public static void AddStat(string k, int v = 1)
         {
             // Assumes the active game is a GameSmall; any other type makes the cast throw.
-            GameSmall sg = (GameSmall)GameBase.active;
-            int old = sg.GetStat(k);
-            sg.SetStat(k, old + v);
+            GameSmall game = (GameSmall)GameBase.active;
+            int old = game.GetStat(k);
+            game.SetStat(k, old + v);
         }
         public void SetStat(string k , int v)
         {
@@ -438,34 +438,34 @@ namespace Framework.AlsaTia.Small
                 }
             }
 
-            int key = 4001;
-            int key2 = 4050;
-            int maxPower2 = 1000000;
-            int line = key2 - key + 1;
+            int firstKey = 4001;
+            int lastKey = 4050;
+            int powerCap = 1000000;
+            int line = lastKey - firstKey + 1;
             // Maps Power into one of the 50 text keys 4001..4050 (line = 4050 - 4001 + 1 = 50).
             // For example, Power 100000 gives 100000 * 50 / 1000000 = 5, which selects key 4006.
             // The clamp keeps pos within 0..49, so a Power of 1000000 or more still uses key 4050.
-            int pos = Mathf.Clamp(player.Power * line / maxPower2, 0, line - 1);
-            string powerDesc = G.S(key + pos);
+            int pos = Mathf.Clamp(player.Power * line / powerCap, 0, line - 1);
+            string powerDesc = G.S(firstKey + pos);
 
             int win = GetStat("win");
             int lose = GetStat("lose");
             int poison = GetStat("poison");
 
             //relation desc
-            string des = string.Empty;
+            string relationDesc = string.Empty;
             RelationSystem rs = RelationSystem.active;
             RoleRelation rr = rs.GetRelation(player.tid);
             if(rr == null || !rr.HasRelationRoles())
-                des = G.S(3032);
+                relationDesc = G.S(3032);
             else
             {
                 List<string> relationRoles = new List<string>();
                 int idx = 0;
                 // Walks the relation types by doubling the value, so it visits only the flag
-                // values from Min up to 8. idx advances even when a type has no roles, so text key
+                // values from Min up to Max. idx advances even when a type has no roles, so text key
                 // 3034 + idx always matches the type's position, not the count of listed entries.
-                for (RoleFeel.SpeicialRelationType srt = RoleFeel.SpeicialRelationType.Min; (int)srt <= 8; srt = (RoleFeel.SpeicialRelationType)((int)srt * 2))
+                for (RoleFeel.SpeicialRelationType srt = RoleFeel.SpeicialRelationType.Min; srt <= RoleFeel.SpeicialRelationType.Max; srt = (RoleFeel.SpeicialRelationType)((int)srt * 2))
                 {
                     List<string> roles = rr.GetRoles(srt);
                     if(roles.Count > 0)
@@ -474,11 +474,11 @@ namespace Framework.AlsaTia.Small
                     }
                     idx++;
                 }
-                des = G.F(3033, string.Join(",", relationRoles.ToArray()));
+                relationDesc = G.F(3033, string.Join(",", relationRoles.ToArray()));
             }
 
-            string rs1 = G.F(3026, App.Data.UserName, player.Age, reason, skills.Count, skillString, equipString, powerDesc, player.Power, win,lose,poison,des);
-            Result = rs1;
+            string summary = G.F(3026, App.Data.UserName, player.Age, reason, skills.Count, skillString, equipString, powerDesc, player.Power, win,lose,poison,relationDesc);
+            Result = summary;
 
             UIContainer uc = Framework.App.UI.GetContainer(UIShowLevel.Default);
             UIDialog[] dialogs = uc.transform.GetComponentsInChildren<UIDialog>();
@@ -488,7 +488,7 @@ namespace Framework.AlsaTia.Small
                 dialogs[i].Hide();
             }
 
-            base._Over(rs1);
+            base._Over(summary);
             // The record is cleared after the game ends, so the next start creates a new player.
             ClearRecord();
             CancelInvoke("SaveCurrent");
@@ -531,7 +531,7 @@ namespace Framework.AlsaTia.Small
                         if (state.IsPoison)
                             GameSmall.AddStat("poison");
                     }
-                    if(thing.tid == "5001")
+                    if(thing.tid == Thing.moneyId)
                     {
                         Framework.App.Sound.PlayEffect(7);
                     }

@@ -60,11 +60,11 @@ namespace Framework.AlsaTia.Small
 			{
 				// Reads totalLevel from the UILevel window, which must already exist since
 				// GetWindow is asked not to create it.
-				UILevel ws = (UILevel)Framework.App.UI.GetWindow("UILevel", false);
+				UILevel uiLevel = (UILevel)Framework.App.UI.GetWindow("UILevel", false);
 				// Id must be a numeric string; int.Parse throws otherwise. Replays instead of
 				// advancing past totalLevel.
 				int level = int.Parse(GameBase.active.Id) + 1;
-				if (level <= ws.totalLevel)
+				if (level <= uiLevel.totalLevel)
 				{
 					gb.SetStartParam(level.ToString(), "0");
 					gb.StartGame();
