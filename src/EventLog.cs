@@ -56,7 +56,7 @@ public class EventLog : SingletonScript<EventLog> {
 	/// <summary>
 	/// Set when any non-Log message joins the page; only then is the page shown as a dialog.
 	/// </summary>
-	private bool pageHasNoLog = false;
+	private bool pageHasNonLog = false;
 
 	/// <summary>
 	/// {1} is the repeat count and {0} the row, so three identical rows "x" become one row "3*x".
@@ -110,8 +110,8 @@ public class EventLog : SingletonScript<EventLog> {
 					pageTitle = title;
 				}
 				pageText += s;
-				if (!pageHasNoLog && type != LogType.Log) {
-					pageHasNoLog = true;
+				if (!pageHasNonLog && type != LogType.Log) {
+					pageHasNonLog = true;
 				}
 				// The entry is still at the head of the queue because PrintNext only peeked it.
 				if (printQueue.Count > 0) {
@@ -172,7 +172,7 @@ public class EventLog : SingletonScript<EventLog> {
 				PrintNext();
 			}
 		} else {
-			List<object[]> removeList = new List<object[]>();
+			List<object[]> printList = new List<object[]>();
 			while (printQueue.Count > 0) {
 				args = printQueue.Dequeue();
 				LogType logType = (LogType)args[0];
@@ -180,7 +180,7 @@ public class EventLog : SingletonScript<EventLog> {
 					VoidDelegate cb0 = args.Length > 4 ? (VoidDelegate)args[4] : null;
 					VoidDelegate cb1 = args.Length > 6 ? (VoidDelegate)args[6] : null;
 					if (cb0 == null && cb1 == null) {
-						removeList.Add(args);
+						printList.Add(args);
 					}
 				}
 			}
@@ -188,7 +188,7 @@ public class EventLog : SingletonScript<EventLog> {
 			if (!printingPage) {
 				printingPage++;
 			}
-			foreach(var o in removeList) {
+			foreach(var o in printList) {
 				PrintNext(o);
 			}
 			PrintPage();
@@ -214,7 +214,7 @@ public class EventLog : SingletonScript<EventLog> {
 			}
 			return;
 		}
-		string title = args.Length > 3 ? (string)args[3] : string.Empty;
+		string left = args.Length > 3 ? (string)args[3] : string.Empty;
 		VoidDelegate cb0 = args.Length > 4 ? (VoidDelegate)args[4] : null;
 		string right = args.Length > 5 ? (string)args[5] : null;
 		VoidDelegate cb1 = args.Length > 6 ? (VoidDelegate)args[6] : null;
@@ -239,7 +239,7 @@ public class EventLog : SingletonScript<EventLog> {
 		if (cb0 == null && cb1 == null) {
 			cb0 = EndPrintWait;
 		}
-		_Print((LogType)args[0], (string)args[1], (string)args[2], title, cb0, right, cb1);
+		_Print((LogType)args[0], (string)args[1], (string)args[2], left, cb0, right, cb1);
 	}
 
 	private void EndPrintWait() {
@@ -319,7 +319,7 @@ public class EventLog : SingletonScript<EventLog> {
 		content.SetSize(size);
 		scrollRect.MoveToMax();
 
-		if (pageHasNoLog) {
+		if (pageHasNonLog) {
 			var dialog = UIDialog.ShowDialog1(pageText, pageTitle, string.Empty, EndPrintWait);
 			printWaitNext = true;
 			dialog.SetHideCallback(EndPrintWait);
@@ -327,7 +327,7 @@ public class EventLog : SingletonScript<EventLog> {
 		}
 		pageText = string.Empty;
 		pageTitle = string.Empty;
-		pageHasNoLog = false;
+		pageHasNonLog = false;
 	}
 
 	private string GetLogColor(LogType logType) {
@@ -344,7 +344,7 @@ public class EventLog : SingletonScript<EventLog> {
 		printingPage.Clear();
 		pageText = string.Empty;
 		pageTitle = string.Empty;
-		pageHasNoLog = false;
+		pageHasNonLog = false;
 	}
 
 	protected override void Init() {

@@ -109,7 +109,7 @@ public class GameEventSystem : GameSystem
             {
                 // Every "m..." name counts item 5001, whatever follows the m.
                 case "m":
-                    tid = "5001";
+                    tid = Thing.moneyId;
                     break;
                 case "r":
                 {
@@ -182,7 +182,7 @@ public class GameEventSystem : GameSystem
                 case Operator.None:
                     b = a.ValueA != 0;
                     break;
-                case Operator.Min:
+                case Operator.GreaterEqual:
                     b = a.ValueA >= a.ValueB;
                     break;
                 case Operator.LessEqual:
@@ -437,7 +437,7 @@ public class GameEventSystem : GameSystem
         EventLog.Begin();
         var json = App.Config.GetJson("event", id);
         var log = string.Empty;
-        var logType = json["param0"].AsInt();
+        var textId = json["param0"].AsInt();
         switch(json["type"].AsInt())
         {
             case 1:
@@ -462,9 +462,9 @@ public class GameEventSystem : GameSystem
                 }
                 var item = App.Config.GetJson("thing", thing);
                 var itemName = item.Name();
-                if (n != 0 && logType != 0)
+                if (n != 0 && textId != 0)
                 {
-                    log = G.F(logType, itemName, n < 0 ? n.ToString() : "+" + n.ToString());
+                    log = G.F(textId, itemName, n < 0 ? n.ToString() : "+" + n.ToString());
                     var isGood = n > 0;
                     // param5 flips good/bad for the log. This is for items that are harmful to
                     // gain.
@@ -507,7 +507,7 @@ public class GameEventSystem : GameSystem
                 var prop = json["param2"].AsString();
                 // AddProp returns the change actually applied, and the log shows that value.
                 n = player.AddProp(prop, n, json["param4"].AsInt() == 1);
-                log = G.F(logType, n < 0 ? n.ToString() : "+" + n.ToString());
+                log = G.F(textId, n < 0 ? n.ToString() : "+" + n.ToString());
                 if (json["param5"].AsInt() == 1)
                 {
                     n *= -1;
@@ -535,7 +535,7 @@ public class GameEventSystem : GameSystem
                     if (result.Length == 0)
                     {
                         var ra = player.GetAppoint(placeId, int.MaxValue);
-                        log = G.F(logType, ra.role.Name);
+                        log = G.F(textId, ra.role.Name);
                     }
                 }
                 else
@@ -545,7 +545,7 @@ public class GameEventSystem : GameSystem
                     if (result.Length == 0)
                     {
                         var ra = player.GetAppoint(placeId, lastRound);
-                        log = G.F(logType, ra.role.Name, count);
+                        log = G.F(textId, ra.role.Name, count);
                     }
                 }
                 // An empty result means the appointment succeeded.
@@ -561,7 +561,7 @@ public class GameEventSystem : GameSystem
                 var name0 = string.Empty;
                 string[] eid1 = null;
                 var name1 = string.Empty;
-                var title = G.S(logType);
+                var title = G.S(textId);
 
                 // Each option string is "nameId;eventA;eventB..." or "nameId;eventA-weight;...".
                 // The first entry is the button label.
@@ -672,7 +672,7 @@ public class GameEventSystem : GameSystem
                         // -99 clears those bits. From -100 down, rt - 100 replaces all flags; for
                         // example, -105 sets the value to 5.
                         if (speicialType > 0) {
-                            rrT = (int)speicialType;
+                            rrT = speicialType;
                             f.Relation = f.Relation | (RoleFeel.SpeicialRelationType)speicialType;
                         } else if (speicialType < 0) {
                             int rt = -speicialType;
@@ -689,10 +689,10 @@ public class GameEventSystem : GameSystem
                         }
                         if (rrT != -1) {
                             var rrT1 = (RoleFeel.SpeicialRelationType)rrT;
-                            if (logType == 0) {
-                                logType = 3007;
+                            if (textId == 0) {
+                                textId = 3007;
                             }
-                            log = G.F (logType, Role.GetName(rid1), Role.GetName(rid), rrT1.SpeicialRelationTypeString(), fv <= 0 ? fv.ToString () : "+" + fv.ToString ());
+                            log = G.F (textId, Role.GetName(rid1), Role.GetName(rid), rrT1.SpeicialRelationTypeString(), fv <= 0 ? fv.ToString () : "+" + fv.ToString ());
                             var isGood = rrT1.IsGood ();
                             // Only a bit removal flips the good/bad tone. Setting, clearing or
                             // replacing keeps the type's own tone.
@@ -748,9 +748,9 @@ public class GameEventSystem : GameSystem
             }
             case 6:
             {
-                if (logType > 0)
+                if (textId > 0)
                 {
-                    EventLog.Good(G.S(logType), G.S(3023));
+                    EventLog.Good(G.S(textId), G.S(3023));
                 }
                 var condId = json["param6"].AsString();
                 if (condId == "0")
@@ -797,9 +797,9 @@ public class GameEventSystem : GameSystem
                         break;
                     case 1:
                         if (json ["param3"].AsInt () == 0) {
-                            EventLog.Good (G.S (logType), G.S (3025));
+                            EventLog.Good (G.S (textId), G.S (3025));
                         } else {
-                            EventLog.Bad (G.S (logType), G.S (3025));
+                            EventLog.Bad (G.S (textId), G.S (3025));
                         }
                         break;
                     case 2:
@@ -811,11 +811,11 @@ public class GameEventSystem : GameSystem
                                 SetVar (ps [0], ps [1].AsInt ());
                             }
                         }
-                        if (logType != 0) {
+                        if (textId != 0) {
                             if (json["param6"].AsInt() == 0) {
-                                EventLog.Good (G.S (logType), G.S (3025));
+                                EventLog.Good (G.S (textId), G.S (3025));
                             } else {
-                                EventLog.Bad (G.S (logType), G.S (3025));
+                                EventLog.Bad (G.S (textId), G.S (3025));
                             }
                         }
                         break;
@@ -847,7 +847,7 @@ public class GameEventSystem : GameSystem
     {
         if (n > 0)
         {
-            var t = role.AddThing(tid, n);
+            role.AddThing(tid, n);
         }
         else
         {

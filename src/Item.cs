@@ -33,12 +33,12 @@ public class Item : Thing
             case 1:
             {
                 var tids = Data["param1"].AsString();
-                var jsonWeight = Data["param3"].AsString();
+                var weightText = Data["param3"].AsString();
                 int[] weight = null;
                 // "0" means no weights, and every listed "tid=count" or "tid=min=max" entry is
                 // applied. With weights, only one entry is chosen.
-                if (jsonWeight != "0") {
-                    var weightArr = jsonWeight.Split(new char[]{';'});
+                if (weightText != "0") {
+                    var weightArr = weightText.Split(new char[]{';'});
                     weight = new int[weightArr.Length];
                     for (int i = 0; i < weightArr.Length; i++) {
                         weight[i] = weightArr[i].AsInt();
@@ -71,8 +71,8 @@ public class Item : Thing
     void AddThing(Role role, string[] item) {
         var count = item.Length > 1 ? item [1].AsInt () : 1;
         if (item.Length > 2) {
-            var count1 = item [2].AsInt ();
-            count = Random.Range (count, count1 + 1);
+            var maxCount = item [2].AsInt ();
+            count = Random.Range (count, maxCount + 1);
         }
 
         // For items 3203 and 3204, a zero roll exits before anything is logged.

@@ -40,7 +40,7 @@ public class Role : BaseObject
 
     #region 任命
     //任命用到的战力
-    private int appiontValue;
+    private int appointValue;
     //任命
     public List<RoleAppoint> appoints = new List<RoleAppoint>();
     public Role lastFighter;
@@ -98,7 +98,7 @@ public class Role : BaseObject
         d["powerChange"] = powerChange;
         d["Fighted"] = Fighted ? 1 : 0;
         d["roundAppointValue"] = roundAppointValue;
-        d["appiontValue"] = appiontValue;
+        d["appiontValue"] = appointValue;
 
         if (root)
         {
@@ -151,7 +151,7 @@ public class Role : BaseObject
         powerChange = d["powerChange"].AsInt();
         Fighted = d["Fighted"].AsInt() == 1;
         roundAppointValue = d["roundAppointValue"].AsInt();
-        appiontValue = d["appiontValue"].AsInt();
+        appointValue = d["appiontValue"].AsInt();
 
         // Base runs last, so tid is set only after the stats are read. Data is looked up from tid
         // later, on first use.
@@ -535,7 +535,7 @@ public class Role : BaseObject
         {
             // AddThing creates the entry or adds one to it. The count is then overwritten, so it
             // ends up equal to value.
-            Thing m = AddThing("5001");
+            Thing m = AddThing(Thing.moneyId);
             m.count = value;
             Common.EmitEvent("role_set_thing", this, m);
         }
@@ -558,9 +558,9 @@ public class Role : BaseObject
     public List<Thing> GetThingsExcept(Thing.ThingType type = Thing.ThingType.None)
     {
 
-        // Subtracting from 63 clears type's bits within the low six, e.g. type 4 gives 59. This
-        // holds only when type uses no bits above those six.
-        Thing.ThingType t = (Thing.ThingType)(63 - (int)type);
+        // Subtracting from All (63) clears type's bits within the low six, e.g. type 4 gives 59.
+        // This holds only when type uses no bits above those six.
+        Thing.ThingType t = (Thing.ThingType)((int)Thing.ThingType.All - (int)type);
 
         return GetThings(t);
     }
@@ -854,7 +854,7 @@ public class Role : BaseObject
         get
         {
             // Only positive appointment power is subtracted. The result is also kept in
-            // appiontValue for saving.
+            // appointValue for saving.
             int value = Power;
             for (int i = 0; i < appoints.Count; i++)
             {
@@ -866,7 +866,7 @@ public class Role : BaseObject
                 }
             }
 
-            appiontValue = value;
+            appointValue = value;
             return value;
         }
     }

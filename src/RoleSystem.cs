@@ -231,8 +231,7 @@ public class RoleSystem : GameSystem {
 	#region 查询
 
 	public List<JsonObject> FindRoles(System.Predicate<JsonObject> match) {
-		var r = AllRoleData.FindAll(match);
-		return r;
+		return AllRoleData.FindAll(match);
 	}
 
 	private int monsterMaxPower = -1;
@@ -262,29 +261,29 @@ public class RoleSystem : GameSystem {
 			int[] range = ranges[i];
 			int p_min = power * (100 + range[0]) / 100;
 			int p_max = power * (100 + range[1]) / 100;
-			var role = active.FindRoles((o) => {
+			var found = active.FindRoles((o) => {
 				int p = o["power"].AsInt();
 				return p >= p_min && p <= p_max;
 			});
 			int count = counts[i];
-			if (role.Count > count) {
-				role.Sort((JsonObject a, JsonObject b) => {
+			if (found.Count > count) {
+				found.Sort((JsonObject a, JsonObject b) => {
 					return UnityEngine.Random.Range(0f, 1f) < 0.5f ? 1 : -1;
 				});
-				role = role.GetRange(0, count);
+				found = found.GetRange(0, count);
 			}
-			random.AddRange(role);
+			random.AddRange(found);
 		}
 
 		var rolesAppoint = place.Data["role"].AsString();
 		// Place role entries are split by '-' into tid, percent chance (100 if missing) and number
 		// of tries (1 if missing).
-		Common.VisitField(rolesAppoint, (role) => {
-			string tid = role[0];
-			int weight = role.Length > 2 ? role[2].AsInt() : 1;
-			for (int i = 0; i < weight; i++) {
-				int prop = role.Length > 1 ? role[1].AsInt() : 100;
-				if (Common.RandomCheck(prop, 100)) {
+		Common.VisitField(rolesAppoint, (entry) => {
+			string tid = entry[0];
+			int tries = entry.Length > 2 ? entry[2].AsInt() : 1;
+			for (int i = 0; i < tries; i++) {
+				int chance = entry.Length > 1 ? entry[1].AsInt() : 100;
+				if (Common.RandomCheck(chance, 100)) {
 					var dr = App.Config.GetJson("role", tid);
 					random.Add(dr);
 				}

@@ -35,18 +35,18 @@ public class TestAssetSystem : MonoBehaviour
 		}
 		string url = "s://Test/test.txt";
 		{
-			var loader2 = new LoadWWW (url);
-			yield return loader2.Load ();
-			print ("LoadWWW.Load:" + loader2.LoadedText);
+			var wwwLoader = new LoadWWW (url);
+			yield return wwwLoader.Load ();
+			print ("LoadWWW.Load:" + wwwLoader.LoadedText);
 		}
 
-		AssetLoader loader4 = new AssetLoader ();
+		AssetLoader assetLoader = new AssetLoader ();
 		{
-			var prefab = loader4.Load ("res://Test/cube") as GameObject;
+			var prefab = assetLoader.Load ("res://Test/cube") as GameObject;
 			Instantiate (prefab).name = "AssetLoader.Load";
 		}
-		yield return loader4.LoadAsync (url, (loader3) => {
-			var l = loader3 as LoadWWW;
+		yield return assetLoader.LoadAsync (url, (loaded) => {
+			var l = loaded as LoadWWW;
 			print ("AssetLoader.LoadAsync:" + l.LoadedText);
 		});
 	}

@@ -62,7 +62,7 @@ public class Thing : BaseObject
 	/// <summary>
 	/// The sell/buy price is twice the config price.
 	/// </summary>
-	public int Price { get { return (int)(Data["price"].AsInt() * 2.0f); } }
+	public int Price { get { return (int)(Data["price"].AsInt() * moneyRatio); } }
 	public int SubType { get { return Data["param0"].AsInt(); } }
 	public virtual string Icon { get { return Data["icon"].AsString(); } }
 	protected override string Table { get { return "thing"; } }
@@ -161,7 +161,7 @@ public class Skill : Thing
 	/// <summary>
 	/// Cost grows linearly with level: param1 of 10 costs 20 at level 0 and 60 at level 1.
 	/// </summary>
-	public int NeedMoney { get { return (int)(Data["param1"].AsInt() * (level*2 + 1) * 2.0f); } }
+	public int NeedMoney { get { return (int)(Data["param1"].AsInt() * (level*2 + 1) * moneyRatio); } }
 
 	public int CalcPower( int level = -1)
 	{
@@ -407,7 +407,7 @@ public class RelationSystem : GameSystem
 		}
 	}
 
-	private static int[] ws = new int[]{ 70, 30};
+	private static int[] lossWeights = new int[]{ 70, 30};
 	private void CheckFeel()
 	{
 		// At most three setbacks fire per round across all relations; dictionary order decides
@@ -427,8 +427,8 @@ public class RelationSystem : GameSystem
 				{
 					// Probability grows by 1 per 500 points below -500, so at feel -1500 the check
 					// gets 2; integer division drops fractions.
-					var test = (-(feel.feel+500) / 500);
-					if ( Common.RandomCheck(test) )
+					var chance = (-(feel.feel+500) / 500);
+					if ( Common.RandomCheck(chance) )
 					{
 						var rj = App.Config.GetJson("role", r);
 						var pratio = (float)rj["power"].AsInt() / player.Power;
@@ -446,7 +446,6 @@ public class RelationSystem : GameSystem
 						{
 							//reset feel
 							var a = player.GetAppoint(r, deadline);
-							var placeEvent = App.Config.GetJson("place", a.role.Data["place"].AsString());
 							var text = G.F(2077, a.role.Name, days);
 							// Feel is reset only after a successful appointment, so a failed
 							// Appoint leaves the grudge to retry next round.
@@ -462,8 +461,8 @@ public class RelationSystem : GameSystem
 					{
 						// Milder grudge: at feel -800 the check gets 1; between -200 and -799 it
 						// gets 0.
-						var test = (-(feel.feel+200) / 600);
-						if ( Common.RandomCheck(test) )
+						var chance = (-(feel.feel+200) / 600);
+						if ( Common.RandomCheck(chance) )
 						{
 							var rj = App.Config.GetJson("role", r);
 							var pratio = (float)rj["power"].AsInt() / player.Power;
@@ -473,7 +472,7 @@ public class RelationSystem : GameSystem
 								pratio = 0.0f;
 
 							// Weights 70/30 pick health loss (index 0) or money loss (index 1).
-							var typeIndex = Common.RandomWeight(ws);
+							var typeIndex = Common.RandomWeight(lossWeights);
 							if ( typeIndex == 0 )
 							{
 								// Health loss runs from 5 at pratio 0 to 20 at pratio 5.
@@ -785,7 +784,7 @@ public static class RoleTools
 /// <summary>
 /// A RoleState's SubType; Power is the relation state that adds a share of a related role's power.
 /// </summary>
-public enum sTyp
+public enum RoleStateSubType
 {
 	Power = 1,
 };
@@ -801,7 +800,7 @@ public class RoleState : Thing
 	{
 		get {
 			var d = base.Desc;
-			if ( SubType == 1 && !string.IsNullOrEmpty(param1) )
+			if ( SubType == (int)RoleStateSubType.Power && !string.IsNullOrEmpty(param1) )
 			{
 				var role = App.Config.GetJson("role", param1);
 				d = G.F(d, role.Name());
@@ -814,7 +813,7 @@ public class RoleState : Thing
 	{
 		get {
 			var icon = base.Icon;
-			if ( SubType == 1 && !string.IsNullOrEmpty(param1) )
+			if ( SubType == (int)RoleStateSubType.Power && !string.IsNullOrEmpty(param1) )
 			{
 				var role = App.Config.GetJson("role", param1);
 				icon = role["icon"].AsString();
@@ -837,7 +836,7 @@ public class RoleState : Thing
 			//每回合对状态拥有者的effect属性增减参数1,参数2,3属性
 			ChangeProp(2082, 2084, 2083);
 			break;
-		case 1:
+		case (int)RoleStateSubType.Power:
 			ChangeProp(3012, 2084, 2083);
 
 			// Relation buff power is rolled once, on the first round, as 15-25%, 20-40% or 25-50%
@@ -919,7 +918,7 @@ public class RoleState : Thing
 			//第一个是属性，第二个数值，第三个百分比判断
 			prop = p1s[0];
 			var intensity = p1s[1].AsInt();
-			var relative = p1s.Length > 2 ? p1s[2].AsInt() == 1 ? true : false : false;
+			var relative = p1s.Length > 2 && p1s[2].AsInt() == 1;
 			ret = role.AddProp(prop, intensity, relative);
 		}
 		return ret;

@@ -5,10 +5,8 @@ public class UIThingBuyItem : UIThingItem
     public override void OnInit()
     {
         base.OnInit();
-        var small = (Framework.AlsaTia.Small.GameSmall)Framework.AlsaTia.GameBase.active;
         var thing = data as Thing;
 
-        var jo = thing.Data;
         // The base hides use for things the player does not own; shop entries need it shown as the
         // buy button.
         GetChild<Framework.ButtonCtrl>("use").gameObject.SetActive(true);
@@ -38,7 +36,7 @@ public class UIThingBuyItem : UIThingItem
                     small.player.Money -= price;
                     thing = small.player.AddThing(jo["id"].AsString(), 1);
 
-                    UITip.ShowTip(G.F(2069, BaseObjectUtil.Name(jo)));
+                    UITip.ShowTip(G.F(2069, jo.Name()));
                     if (thing.CanUse)
                         thing.Use(null);
                 }

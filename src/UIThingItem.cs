@@ -44,7 +44,7 @@ public class UIThingItem : ListCtrlItem
         var thing = data as Thing;
 
         var jo = thing.Data;
-        name.SetTextRaw(BaseObjectUtil.Name(jo));
+        name.SetTextRaw(jo.Name());
         desc.SetTextRaw(thing.Desc);
         num.SetTextFormat(thing.count);
 
@@ -79,7 +79,7 @@ public class UIThingItem : ListCtrlItem
                 if (thing.role == small.player)
                 {
                     var state = thing as RoleState;
-                    if (state.SubType == (int)sTyp.Power)
+                    if (state.SubType == (int)RoleStateSubType.Power)
                     {
                         num.SetTextFormatId(2015, state.UpdatePower());
                     }
