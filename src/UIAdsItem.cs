@@ -102,9 +102,9 @@ public class UIAdsItem : ListCtrlItem
         string[] parts = items[index].Split('-');
         GameSmall game = (GameSmall)GameBase.active;
         Role player = game.player;
-        int count = parts.Length > 1 ? ClassExtention.AsInt(parts[1]) : 1;
+        int count = parts.Length > 1 ? parts[1].AsInt() : 1;
         Thing thing = player.AddThing(parts[0], count);
-        string message = G.F(2047, BaseObjectUtil.Name(thing.Data), count);
+        string message = G.F(2047, thing.Data.Name(), count);
         EventLog.Good(message, textName.t.text, string.Empty, null, null, null);
     }
 

@@ -17,11 +17,11 @@ public class UIDialogAppoint : UIDialog
     public static UIDialogAppoint ShowRole(Role role)
     {
         UIDialogAppoint dialog = App.UI.Show("UIDialogAppoint", null, string.Empty, string.Empty) as UIDialogAppoint;
-        dialog.Title = BaseObjectUtil.Name(role.Data);
-        dialog.icon.sprite = Resources.Load<Sprite>("Texture/Icon/" + ClassExtention.AsString(role.Data["icon"]));
+        dialog.Title = role.Data.Name();
+        dialog.icon.sprite = Resources.Load<Sprite>("Texture/Icon/" + role.Data["icon"].AsString());
         dialog.textPower.SetTextFormat(role.Power);
-        JsonObject place = App.Config.GetJson("place", ClassExtention.AsString(role.Data["place"]));
-        dialog.textPlace.SetTextRaw(BaseObjectUtil.Name(place));
+        JsonObject place = App.Config.GetJson("place", role.Data["place"].AsString());
+        dialog.textPlace.SetTextRaw(place.Name());
         List<Thing> things = role.GetThings(Thing.ThingType.None);
         dialog.list.UpdateData(new List<object>(things.ToArray()));
         return dialog;

@@ -24,7 +24,7 @@ public class UIDialogBuy : UIDialog
     public int Price
     {
         // Cost is twice the configured price, e.g. price 15 gives 30 per item.
-        get { return (int)(ClassExtention.AsInt(data["price"]) * 2f); }
+        get { return (int)(data["price"].AsInt() * Thing.moneyRatio); }
     }
 
     public int MaxNum
@@ -75,10 +75,10 @@ public class UIDialogBuy : UIDialog
         GameSmall game = (GameSmall)GameBase.active;
         player = game.player;
         data = App.Config.GetJson("thing", buyThingId);
-        string iconName = ClassExtention.AsString(data["icon"]);
+        string iconName = data["icon"].AsString();
         icon.sprite = Resources.Load<Sprite>("Texture/Icon/" + iconName);
-        textName.SetTextRaw(BaseObjectUtil.Name(data));
-        textDesc.SetTextRaw(BaseObjectUtil.Desc(data));
+        textName.SetTextRaw(data.Name());
+        textDesc.SetTextRaw(data.Desc());
         textMoney.SetTextFormat(player.Money);
         Num = 1;
     }
@@ -104,7 +104,7 @@ public class UIDialogBuy : UIDialog
                 Use(useCount);
                 EventLog.End();
                 Common.EmitEvent("pay_money");
-                UITip.ShowTip(G.F(3063, BaseObjectUtil.Name(data), num), UIShowLevel.Framework);
+                UITip.ShowTip(G.F(3063, data.Name(), num), UIShowLevel.Framework);
             }
             else
             {

@@ -52,8 +52,8 @@ public class UIDialogMoney : UIDialog
     protected override void Active()
     {
         base.Active();
-        JsonObject moneyData = App.Config.GetJson("thing", "5001");
-        string iconName = ClassExtention.AsString(moneyData["icon"]);
+        JsonObject moneyData = App.Config.GetJson("thing", Thing.moneyId);
+        string iconName = moneyData["icon"].AsString();
         icon.sprite = Resources.Load<Sprite>("Texture/Icon/" + iconName);
     }
 

@@ -20,10 +20,10 @@ public class UIFightItem : ListCtrlItem
     {
         RoleAppoint appoint = (RoleAppoint)data;
         JsonObject roleData = appoint.role.Data;
-        name.SetTextRaw(BaseObjectUtil.Name(roleData));
+        name.SetTextRaw(roleData.Name());
         desc.SetTextFormat(appoint.role.Power);
         GameSmall game = (GameSmall)GameBase.active;
-        string iconName = ClassExtention.AsString(roleData["icon"]);
+        string iconName = roleData["icon"].AsString();
         icon.sprite = Resources.Load<Sprite>("Texture/Icon/" + iconName);
         if (!appoint.Fighted)
         {

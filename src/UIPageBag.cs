@@ -84,20 +84,20 @@ public class UIPageBag : PageBase
             {
                 case Thing.ThingType.Equipment:
                     // Operands are swapped so equipment goes by param1 from high to low.
-                    left = ClassExtention.AsInt(b.Data["param1"]);
-                    right = ClassExtention.AsInt(a.Data["param1"]);
+                    left = b.Data["param1"].AsInt();
+                    right = a.Data["param1"].AsInt();
                     break;
                 case Thing.ThingType.RoleState:
                     // Role states go by param5 from low to high.
-                    left = ClassExtention.AsInt(a.Data["param5"]);
-                    right = ClassExtention.AsInt(b.Data["param5"]);
+                    left = a.Data["param5"].AsInt();
+                    right = b.Data["param5"].AsInt();
                     break;
             }
             if (left != right)
             {
                 return left - right;
             }
-            return ClassExtention.AsInt(a.tid) - ClassExtention.AsInt(b.tid);
+            return a.tid.AsInt() - b.tid.AsInt();
         });
         list.UpdateData(new List<object>(things.ToArray()));
     }
