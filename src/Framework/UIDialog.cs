@@ -311,8 +311,8 @@ namespace Framework
         public override void OnShow()
         {
             // Starts at 80% scale and tweens to full size over 0.25 seconds.
-            base.transform.localScale = UnityEngine.Vector3.one * 0.8f;
-            base.transform.DOScale(1f, 0.25f).SetEase(Ease.OutQuad);
+            transform.localScale = UnityEngine.Vector3.one * 0.8f;
+            transform.DOScale(1f, 0.25f).SetEase(Ease.OutQuad);
         }
     }
 }
